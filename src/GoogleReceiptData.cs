@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GoogleReceiptData
+{
+    public string json;
+    public string signature;
+}
