@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Spine;
-using SimpleJSON;
 
 /// <summary>
 /// Loads an atlas texture and skeleton data, builds a SpineAvatar component, and falls back to a

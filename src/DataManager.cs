@@ -1,5 +1,4 @@
 using DBEntities;
-using Facebook.MiniJSON;
 using Facebook.Unity;
 using Newtonsoft.Json;
 using System;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 public abstract class DataManager
 {
@@ -1052,7 +1050,7 @@ public abstract class DataManager
             while ((line = sr.ReadLine()) != ">>END")
             {
                 string[] range = line.Split('|');
-                Sydetia = new Shop();
+                Shop shop = new Shop();
                 shop.ID = Int32.Parse(range[0]);
                 shop.Name = range[1];
                 shops.Add(shop);

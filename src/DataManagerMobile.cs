@@ -288,7 +288,7 @@ public class DataManagerMobile : DataManager
 			dbapp.StoreObject(npc);
 		}
 		
-		foreach(Sydetia in shops)
+		foreach(Shop shop in shops)
 		{
 			dbapp.StoreObject(shop);
 		}

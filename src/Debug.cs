@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ExitGames.Client.Photon;
 
 /// <summary>
 /// Replaces UnityEngine.Debug for code in the global namespace. Log is dropped outside development

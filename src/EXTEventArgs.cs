@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameData;
 
 ///<summary>
 /// Defines the event arguments used to pass in the result from an async webservice call.

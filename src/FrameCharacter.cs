@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using DBEntities;
 using System;
-using Stores;
 
 /// <summary>
 /// Character window: stats, item/skill/talent counts and an avatar that loops random spell

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using DBEntities;
-using Com.Pnuema.Siaqodb;
 
 /// <summary>
 /// Abstract class defining the Frame for Login.

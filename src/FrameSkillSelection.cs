@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DBSchemas;
 using DBEntities;
-using DBSchemaCache;
  
 /// <summary>
 /// Skill list frame: builds one row per player spell, owned spells first, and hides the character

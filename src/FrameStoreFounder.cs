@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SydeTia;
 using DBEntities;
-using Anima2D;
 using System;
-using strings = GameStrings;
 
 /// <summary>
 /// Package store frame with a 48 hour introductory offer timed from a start time stored in

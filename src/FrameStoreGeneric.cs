@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SydeTia;
 using DBEntities;
-using Anima2D;
 using System;
 
 /// <summary>

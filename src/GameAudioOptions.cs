@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
-using SampleClassLibrary;
 
 /// <summary>
 /// Fills the shared AudioMan with music and sound tracks; Init wipes and reloads them every call.

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using Stores;
 using Facebook.Unity;
 using DBEntities;
 

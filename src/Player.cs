@@ -1,7 +1,6 @@
 using DBEntities;
 using System.Collections.Generic;
 using UnityEngine;
-using UserData;
 
 public class Player : Entity {
 

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using DBEntities;
 using System.Collections.Generic;
 using System.Linq;
-using SampleClassLibrary.SQLiteTest;
 
 public class Quest
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Spine;
 using UnityEngine;
 using DBEntities;
-using CielaSpike;
 
 /// <summary>
 /// Generic spell effect that picks a prefab per element, spawns it at a bone of the caster or

@@ -5,9 +5,7 @@ using UnityEngine;
 
 using Spine;
 
-using TouchScript.Gestures;
 
-using TouchScript.Gestures.Simple;
 
 using UnityEngine.UI;
 

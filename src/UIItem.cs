@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DBEntities;
 using UnityEngine;
-using UI.Components.InputProcessors;
 using UnityEngine.UI;
 
 // UIItem: Our item in the myHeroes/Character screen, with a button

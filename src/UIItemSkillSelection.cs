@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DBEntities;
 using UnityEngine;
-using UI.Components.InputProcessors;
 using UnityEngine.UI;
 
 // UIItemSkillSelection: creates ui with clickable skill. This will indicate the currently equipped skill

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using UI.Components.InputProcessors;
 using UnityEngine.UI;
 
 public class UILoader : MonoBehaviour {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Com.Glu.Minigames;
-using Com.Prime31;
 
 /// <summary>
 /// Singleton that owns every open UI frame. frames holds all active frames. windowStack holds only

@@ -1,7 +1,6 @@
 using System;
 using DBEntities;
 using UnityEngine;
-using UI.Components.InputProcessors;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UI.Components.InputProcessors;
 using UnityEngine.UI;
 
 public class UIShop : MonoBehaviour

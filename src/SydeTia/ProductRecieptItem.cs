@@ -1,4 +1,3 @@
-using Stores.payload;
 
 namespace SydeTia
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Stores.payload;
 using UnityEngine;
 namespace SydeTia
 {
