@@ -16,14 +16,14 @@ public class AsyncAtlasLoader : AsyncRequest
 		// the delegate's worker thread.
 		string text = (Resources.Load("Data/Skeleton/" + Assets.RemoveExtention(skeletonType.FileAtlas)) as TextAsset).text;
 		AsyncAtlasLoaderDelegate atlasLoader = new AsyncAtlasLoaderDelegate(LoadAtlas);
-		// The delegate itself is passed as the async state so EndCall can recover it and call
-		// EndInvoke.
-		result = atlasLoader.BeginInvoke(text, null, atlasLoader);
+		// The delegate itself is passed as the async state; EndCall takes the atlas from the task's
+		// result.
+		result = System.Threading.Tasks.Task.Factory.StartNew(state => atlasLoader(text), atlasLoader);
 	}
 	public override void EndCall(IAsyncResult ar)
 	{
 		AsyncAtlasLoaderDelegate atlasLoader = (AsyncAtlasLoaderDelegate)ar.AsyncState;
-		Atlas atlas = atlasLoader.EndInvoke(ar);
+		Atlas atlas = ((System.Threading.Tasks.Task<Atlas>)ar).Result;
 		// Results are keyed by atlas file name, so skeleton types sharing an atlas share one
 		// Atlas.
 		SkeletonType.AtlasMap[skeletonType.FileAtlas] = atlas;

@@ -16,12 +16,12 @@ public class AsyncSkeletonDataLoader : AsyncRequest
 		// thread.
 		string text = (Resources.Load("Data/Skeleton/" + Assets.RemoveExtention(skeletonType.FileSkeleton)) as TextAsset).text;
 		AsyncSkeletonDataLoaderDelegate loaderDelegate = new AsyncSkeletonDataLoaderDelegate(LoadSkeletonData);
-		result = loaderDelegate.BeginInvoke(text, null, loaderDelegate);
+		result = System.Threading.Tasks.Task.Factory.StartNew(state => loaderDelegate(text), loaderDelegate);
 	}
 	public override void EndCall(IAsyncResult ar)
 	{
 		AsyncSkeletonDataLoaderDelegate loaderDelegate = (AsyncSkeletonDataLoaderDelegate)ar.AsyncState;
-		SkeletonData skeletonData = loaderDelegate.EndInvoke(ar);
+		SkeletonData skeletonData = ((System.Threading.Tasks.Task<SkeletonData>)ar).Result;
 		// Results are keyed by skeleton file name, so types sharing a skeleton file share one
 		// SkeletonData.
 		SkeletonType.SkeletonDataMap[skeletonType.FileSkeleton] = skeletonData;

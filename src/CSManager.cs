@@ -4,6 +4,7 @@ using Spine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using DBEntities;
 public class CSManager : MonoBehaviour
 {
 	public ICommandHandler parent;

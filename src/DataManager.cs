@@ -88,6 +88,8 @@ public abstract class DataManager
 
     public abstract DBEntities.PlayerData GetPlayerData(int playerID);
 
+    public abstract NodeScores GetNodeScores(int nodeID);
+
     protected void OnFriendsDataLoaded(bool status)
     {
         if (FriendsDataLoaded != null)
@@ -578,19 +580,19 @@ public abstract class DataManager
         Debug.Log("<< " + "OnDBRequestError: " + request.Type + " " + request.www.error);
         switch (request.Type)
         {
-            case DBRequest.SAVE_PVPNAME:
+            case DBCom.Type_PVPSaveName:
                 OnPVPNameSaveResponse(new DBResponsePVPSaveName(false, request.www.error));
                 break;
-            case DBRequest.LOAD_LEADERBOARD:
+            case DBCom.Type_LoadLeaderboard:
                 OnLoadLeaderboardResponse(new DBResponseLoadLeaderboard(false, request.www.error));
                 break;
-            case DBRequest.FRIENDS_CHARACTERS:
+            case DBCom.Type_LoadFriendsCharacters:
                 OnFriendsCharactersComplete(request);
                 break;
-            case DBRequest.LOAD_PVPFIGHT:
+            case DBCom.Type_PVPFightLoad:
                 OnPVPFightLoaded(new DBResponsePVPLoadFight(false, request.www.error));
                 break;
-            case DBRequest.SAVE_PVPFIGHT:
+            case DBCom.Type_PVPFightSave:
                 OnPVPFightSavedResponse(new DBResponsePVPSaveFight(false, request.www.text));
                 break;
             default:
@@ -607,44 +609,44 @@ public abstract class DataManager
     {
         try
         {
-            if (request.Type != DBRequest.SAVE_NODETICKET && request.Type != DBRequest.LOAD_GAMEDATA)
+            if (request.Type != DBCom.Type_SaveNodeTicket && request.Type != DBCom.Type_LoadGameData)
             {
                 Debug.Log("<< " + "Response: " + request.www.text);
             }
 
             switch (request.Type)
             {
-                case DBRequest.LINK_AQWACCOUNT:
+                case DBCom.Type_LinkAQWFounders:
                     OnAQWLink(request);
                     break;
-                case DBRequest.AUTH_FB:
+                case DBCom.Type_AuthFB:
                     OnDBRequestAuthFBComplete(request);
                     break;
-                case DBRequest.LOAD_GAMEDATA:
+                case DBCom.Type_LoadGameData:
                     OnDBRequestLoadGameDataComplete(request);
                     break;
-                case DBRequest.CREATE_PLAYER:
+                case DBCom.Type_CreatePlayer:
                     OnDBRequestCreatePlayerComplete(request);
                     break;
-                case DBRequest.FRIENDS_CHARACTERS:
+                case DBCom.Type_LoadFriendsCharacters:
                     OnFriendsCharactersComplete(request);
                     break;
-                case DBRequest.LOAD_GAMEDATAFILE:
+                case DBCom.Type_LoadGameDataFile:
                     OnGameDataFileComplete(request);
                     break;
-                case DBRequest.SAVE_PVPNAME:
+                case DBCom.Type_PVPSaveName:
                     OnPVPNameSaveResponse(JsonConvert.DeserializeObject<DBResponsePVPSaveName>(request.www.text));
                     break;
-                case DBRequest.LOAD_LEADERBOARD:
+                case DBCom.Type_LoadLeaderboard:
                     OnLoadLeaderboardResponse(JsonConvert.DeserializeObject<DBResponseLoadLeaderboard>(request.www.text));
                     break;
-                case DBRequest.LOAD_PVPFIGHT:
+                case DBCom.Type_PVPFightLoad:
                     OnPVPFightLoaded(JsonConvert.DeserializeObject<DBResponsePVPLoadFight>(request.www.text));
                     break;
-                case DBRequest.SAVE_PVPFIGHT:
+                case DBCom.Type_PVPFightSave:
                     OnPVPFightSavedResponse(JsonConvert.DeserializeObject<DBResponsePVPSaveFight>(request.www.text));
                     break;
-                case DBRequest.LOAD_SUPPORT:
+                case DBCom.Type_Support:
                     SupportSend.SupportCallback(request.www.text);
                     break;
                 default:
@@ -966,7 +968,7 @@ public abstract class DataManager
     {
         if (IsConnected(callback))
         {
-            if (GetRequestByType(DBRequest.FRIENDS_CHARACTERS) != null)
+            if (GetRequestByType(DBCom.Type_LoadFriendsCharacters) != null)
             {
                 OnFriendsDataLoaded(false);
             }
@@ -998,7 +1000,7 @@ public abstract class DataManager
     {
         if (IsConnected(callback))
         {
-            if (GetRequestByType(DBRequest.LOAD_GAMEDATA) != null)
+            if (GetRequestByType(DBCom.Type_LoadGameData) != null)
             {
                 callback(new DBResponseLoadGameData(false, ERROR_REQUESTINPROGRESS));
             }
@@ -1598,7 +1600,7 @@ public abstract class DataManager
         DeliverOnPlayerDataUpdated();
     }
 
-    public virtual void SaveNodeTicket(DBEntities.NodeTicket ticket, DBRequestCallback callback)
+    public virtual void SaveNodeTicket(DBEntities.NodeTicket ticket, DBRequestCallback callback = null)
     {
         DBEntities.NodeTicket nodeTicket = this.playerData.NodeTickets.SingleOrDefault(p => p.NodeID == ticket.NodeID);
         if (nodeTicket != null)

@@ -19,6 +19,7 @@ public class DataManagerWeb : DataManager {
 	public Dictionary<int, Shop> Shops;
 	public Dictionary<int, PlayerData> Players;
 	public List<IOSTransaction> transactions;
+	public Dictionary<int, NodeScores> NodeScoresMap;
 	
 	/// <summary>
 	/// Sound and music start on, then take any value saved in PlayerPrefs, so a fresh install plays
@@ -183,7 +184,7 @@ public class DataManagerWeb : DataManager {
 			return;
 		}
 		
-		DBRequest request = new DBRequest(DBRequestRoutes.AddLife);
+		DBRequest request = new DBRequest(DBCom.Type_AddLife);
 		request.UserID = user.ID;
 		request.Token = user.Token;
 
@@ -196,7 +197,7 @@ public class DataManagerWeb : DataManager {
 			return;
 		}
 		
-		DBRequest request = new DBRequest(DBRequestRoutes.RefillLives);
+		DBRequest request = new DBRequest(DBCom.Type_RefillLives);
 		request.UserID = user.ID;
 		request.Token = user.Token;
 		

@@ -2,6 +2,7 @@ using Spine;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using DBEntities;
 
 /// <summary>
 /// Defines all the actual data values for Players and NPCs.
@@ -202,7 +203,7 @@ public class Entity
             petAvatar.Init();           
         }
 
-        DBEntities.Item pet = GameData.DataManager.GetInstance().GetItem(pid);
+        DBEntities.Item pet = DataManager.GetInstance().GetItem(pid);
         Debug.Log("Pet ? " + (pet != null));
         Debug.Log("pet.FileTexture ? " + (AssetPath.GetItemTexture(pet, entityData.Gender) != null));
         Debug.Log("pet.FileAtlas ? " + (AssetPath.GetItemAtlas(pet) != null));

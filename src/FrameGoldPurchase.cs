@@ -29,7 +29,7 @@ public class FrameGoldPurchase:FrameStore
 	{
 		// The panel prefab is created here and handed to base.Init in place of the passed wrapper,
 		// which is only used as the parent.
-		GameObject w = (GameObject)Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelGold"));
+		GameObject w = (GameObject)GameObject.Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelGold"));
 		
 		base.Init (name, parent, w);
 		w.name = "PanelGold";

@@ -85,31 +85,31 @@ public class FrameItemPurchase : TweenUIFrame
         switch (item.Slot)
         {
             case EquipSlots.ARMOR:
-                img = (GameObject)Instantiate(Resources.Load("UI/Prefabs/ItemDisplay-Armor"));
+                img = (GameObject)GameObject.Instantiate(Resources.Load("UI/Prefabs/ItemDisplay-Armor"));
                 img.transform.SetParent(tFormItem);
                 img.transform.localPosition = new Vector3(0, -125, -2);
                 img.transform.localScale = new Vector3(.94f, .94f, 1);
                 break;
             case EquipSlots.PET:
-                img = (GameObject)Instantiate(Resources.Load("UI/Prefabs/ItemDisplay-Pet"));
+                img = (GameObject)GameObject.Instantiate(Resources.Load("UI/Prefabs/ItemDisplay-Pet"));
                 img.transform.SetParent(tFormItem);
                 img.transform.localPosition = new Vector3(0, -50, -2);
                 img.transform.localScale = new Vector3(1.34f, 1.34f, 1);
                 break;
             case EquipSlots.OFFHAND:
-                img = (GameObject)Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
+                img = (GameObject)GameObject.Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
                 img.transform.SetParent(tFormItem);
                 img.transform.localPosition = new Vector3(-90, -125, -2);
                 img.transform.localScale = new Vector3(163, 326, 0);
                 break;
             case EquipSlots.POTION:
-                img = (GameObject)Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
+                img = (GameObject)GameObject.Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
                 img.transform.SetParent(tFormItem);
                 img.transform.localPosition = new Vector3(-160, -160, -2);
                 img.transform.localScale = new Vector3(256, 256, 0);
                 break;
             default:
-                img = (GameObject)Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
+                img = (GameObject)GameObject.Instantiate(Resources.Load("UI/Prefabs/ItemDisplay"));
                 img.transform.SetParent(tFormItem);
                 img.transform.localPosition = new Vector3(-150, -85, -2);
                 img.transform.localScale = new Vector3(256, 256, 0);
@@ -120,7 +120,7 @@ public class FrameItemPurchase : TweenUIFrame
         img.layer = 8;
         // A fresh material instance for each reveal, so the texture assigned here does not change
         // the shared asset.
-        mat = (Material)Instantiate(Resources.Load("UI/Materials/Item"));
+        mat = (Material)GameObject.Instantiate(Resources.Load("UI/Materials/Item"));
         img.GetComponent<MeshRenderer>().material = mat;
 
 		// The texture is applied at once if the asset response is already available; otherwise it
@@ -155,7 +155,7 @@ public class FrameItemPurchase : TweenUIFrame
         // Callbacks are removed first so that a late texture load does not write to a destroyed
         // material.
         Assets.GetInstance().RemoveCallbacks(this);
-		Destroy (mat.mainTexture);
+		GameObject.Destroy (mat.mainTexture);
 		Destroy ();
         if (gamePlayPVPButtons != null)
         {

@@ -119,7 +119,7 @@ public class FrameLoginUIMobile : FrameLoginUI
                     // flow.
                     if (panelOptions.activeInHierarchy.Equals(true))
                     {
-                        Destroy(panelOptions);
+                        GameObject.Destroy(panelOptions);
                     }
                 }
             }
@@ -195,7 +195,7 @@ public class FrameLoginUIMobile : FrameLoginUI
 
     private void LoadFBPopup()
     {
-        GameObject go = (GameObject)Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelFBLoginPopup"));
+        GameObject go = (GameObject)GameObject.Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelFBLoginPopup"));
         go.name = "PanelFBLoginPopup";
         Debug.Log("wrapper.name " + wrapper.name);
         go.transform.SetParent(wrapper.transform.Find("Bottom/Buttons"));

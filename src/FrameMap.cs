@@ -132,7 +132,7 @@ public class FrameMap : Frame {
 			MAP_PATH = "SceneMap/Prefabs/Map";
 		}
 
-		map = UnityEngine.Object.Instantiate( sm.GetAsset(MAP_PATH).go );
+		map = UnityEngine.Object.Instantiate( sm.GetAsset(MAP_PATH, null).go );
 		DebugTimers.registerEvent("SceneMap", "FrameMap.cs - trace3 - positioningStart");
 		map.transform.SetParent(wrapperTransform);
 		map.transform.localPosition = new Vector3(0f, 0f, 1f);
@@ -250,7 +250,7 @@ public class FrameMap : Frame {
 					iPic++;
 					PlayerData friend = dataManager.GetPlayerData(friends[j].UserID);
 					if (friend != null) {
-						var profile = UnityEngine.Object.Instantiate(sm.GetAsset("SceneMap/Prefabs/profileFriend").go);
+						var profile = UnityEngine.Object.Instantiate(sm.GetAsset("SceneMap/Prefabs/profileFriend", null).go);
 
 						var picture = profile.GetComponent<ProfilePic>();
 						picture.facebookID = friends[j].strFBID;
@@ -289,7 +289,7 @@ public class FrameMap : Frame {
 	/// </summary>
 	public void BuildHero() {
 		if (heroProfile == null) {
-			heroProfile = UnityEngine.Object.Instantiate(sm.GetAsset("SceneMap/Prefabs/profile").go);
+			heroProfile = UnityEngine.Object.Instantiate(sm.GetAsset("SceneMap/Prefabs/profile", null).go);
 			heroProfile.transform.SetParent(wrapperTransform);
 		}
 
@@ -459,11 +459,11 @@ public class FrameMap : Frame {
 		session.SetCurrentMapLocation(location);
 
 		if (!battle) { 
-			parent.Handle(new Command(Commands.MapClick)); 
+			parent.Handle(new Command(Commands.MapClick, this)); 
 		} else {
 			session.currentBattle = null;
 			session.getCurrentBattle();
-			parent.Handle(new Command(Commands.MapClickThrough)); 
+			parent.Handle(new Command(Commands.MapClickThrough, this)); 
 		}
 	}
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using DBEntities;
+using Facebook.Unity;
 
 public class FrameQuest : FrameNode
 {
@@ -182,7 +183,7 @@ public class FrameQuest : FrameNode
         int l = 1;
         // Outside quest battles the opponent's level is used. For quests the highest required
         // level among its battles is used, never below 1.
-        if (session.BattleType != RG.IO.BattleTypes.Quest)
+        if (session.BattleType != BattleType.NPC)
         {
             l = session.pvpOpp.Level;
         }
@@ -455,14 +456,14 @@ public class FrameQuest : FrameNode
                 // handleCutscene runs again for the same frame without clearing dicCut.
                 dicCut.Add(go, i);
 
-                if (quest.cutscenes[i].playState == (int)EventCallback.Press)
+                if (quest.cutscenes[i].playState == (int)CutScenePlayState.LAUNCH_ONCE)
                 {
                     if (txt != null)
                     {
                         txt.text = "Replay Intro";
                     }
                 }
-                else if (quest.cutscenes[i].playState == (int)EventCallback.FinishQuest)
+                else if (quest.cutscenes[i].playState == (int)CutScenePlayState.FINISH_QUEST)
                 {
                     if (txt != null)
                     {

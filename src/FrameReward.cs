@@ -475,7 +475,7 @@ public class FrameReward : UIFrame {
         if (this.newlyTurnedIn && this.quest.cutscenes != null) {
             // Picks the first cutscene whose state is Completed; if there is none the game ends to
             // the map as usual.
-            CutScene nextCutSceneToPlay = this.quest.cutscenes.Where(p => p.playState == DataEnum.PlayState.Completed).FirstOrDefault();
+            CutScene nextCutSceneToPlay = this.quest.cutscenes.Where(p => p.playState == (int)CutScenePlayState.FINISH_QUEST).FirstOrDefault();
             if (nextCutSceneToPlay != null) {
                 this.session.CutScene = nextCutSceneToPlay;
                 this.session.CutSceneReturnState = SceneTypes.Map;

@@ -207,7 +207,7 @@ public class SceneGame : Scene {
 
 			story = GameData.GetStoryByLevel (opp.Level);
 
-			Solver.SetPvPStatBaseline(right.EntityData, right.level, story);
+			Solver.SetPvPStatBaseline((DBEntities.PlayerData)right.EntityData, right.level, story);
 
 			session.currentBattle = GameData.GetPvPBattle ();
 			session.currentBattle.requiredLevel = opp.Level;

@@ -51,14 +51,14 @@ public class SceneLogin : Scene, ICommandHandler
         session = Session.GetInstance();
 			
 		login = FrameLoginUI.Create();
-		GameObject goParent = (GameObject)Instantiate(Resources.Load(login.PrefabName));
+		GameObject goParent = (GameObject)GameObject.Instantiate(Resources.Load(login.PrefabName));
 		goParent.name = "PanelLogin";
 		goParent.transform.SetParent(this.uiRoot.transform);
 		goParent.transform.localScale = Vector3.one;
 
         // The button panel is a separate canvas and must be handed to the frame before Init, which
         // looks up its buttons.
-        go1 = (GameObject)Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelLoginMobileButtons"));
+        go1 = (GameObject)GameObject.Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelLoginMobileButtons"));
         go1.name = "PanelLoginButtons";
         go1.transform.SetParent(this.uiRoot.transform);
         go1.transform.localScale = Vector3.one;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using DBEntities;
 
 /// <summary>
 /// Lazily created single instance holding the player's current map, quest, battle and story.

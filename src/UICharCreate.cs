@@ -92,7 +92,7 @@ public class UICharCreate : UIFrame, ICommandHandler
 
 	public bool isFX = true;
 
-	public List<Color> eyeColors = new List<Color>(new [] 
+	public List<Color> eyeColors = new List<Color>(new Color[] 
 	{
 		new Color32(26, 44, 116, 255),
 		new Color32(60, 136, 131, 255),
@@ -106,7 +106,7 @@ public class UICharCreate : UIFrame, ICommandHandler
 		new Color32(183, 183, 183, 255)
 	});
 
-	public List<Color> hairColors = new List<Color>(new [] 
+	public List<Color> hairColors = new List<Color>(new Color[] 
 	{
 		new Color32(148, 114, 36, 255),
 		new Color32(105, 49, 20, 255),
@@ -120,7 +120,7 @@ public class UICharCreate : UIFrame, ICommandHandler
 		new Color32(18, 98, 14, 255)
 	});
 
-	public List<Color> skinColors = new List<Color>(new [] 
+	public List<Color> skinColors = new List<Color>(new Color[] 
 	{
 		new Color32(234, 179, 146, 255),
 		new Color32(180, 139, 88, 255),
@@ -181,11 +181,11 @@ public class UICharCreate : UIFrame, ICommandHandler
 
 		// Each call creates new panel instances and replaces the references, so calling Show twice
 		// leaves the earlier panels in the wrapper.
-		uiGo = (GameObject)Instantiate(Resources.Load("UI/UnityUIPrefabs/CharCreatePanel"));
+		uiGo = (GameObject)GameObject.Instantiate(Resources.Load("UI/UnityUIPrefabs/CharCreatePanel"));
 		uiGo.GetComponent<Canvas> ().worldCamera = Camera.main;
 		Main.UICamera.depth = 2;
 
-		uiGo1 = (GameObject)Instantiate (Resources.Load ("UI/UnityUIPrefabs/CharCreateAvatarPanel"));
+		uiGo1 = (GameObject)GameObject.Instantiate (Resources.Load ("UI/UnityUIPrefabs/CharCreateAvatarPanel"));
 		// Both panels go under the wrapper so that they share its transform and are removed with
 		// it.
 		uiGo1.transform.SetParent(wrapper.transform);
@@ -467,7 +467,7 @@ public class UICharCreate : UIFrame, ICommandHandler
 		EntityAnimation myAnimation = EntityAnimations.Get("Cast");
 		Avatar myTargetAvatar = sceneCommander.myAvatar;
 		
-		GameObject fx = (GameObject)Instantiate(Resources.Load("SceneGame/Prefabs/SpellFX/spellfx_healing"));
+		GameObject fx = (GameObject)GameObject.Instantiate(Resources.Load("SceneGame/Prefabs/SpellFX/spellfx_healing"));
 		fx.name = "HEAL_EFFECT";
 		// The effect is moved to the CustomUI layer, both recursively and through the FX layer
 		// property, so that it renders with the UI camera.

@@ -23,7 +23,7 @@ public class UITicketPopup : Frame
 		base.Init(name, parent, wrapper);
 
 		// load UI klass
-		go = (GameObject)Instantiate(Resources.Load(resourceDir + "UI/New/Prefabs/TicektPopup"));
+		go = (GameObject)GameObject.Instantiate(Resources.Load(resourceDir + "UI/New/Prefabs/TicektPopup"));
 		// The prefab is parented under the wrapper first, then its scale is reset to one so it
 		// keeps its authored size.
 		go.transform.SetParent(wrapper.transform);
@@ -46,7 +46,7 @@ public class UITicketPopup : Frame
 	/// This destroys only the instantiated prefab; the Frame component itself stays alive.
 	/// </summary>
 	void onButtonOkay(GameObject go){
-		Destroy (this.go);
+		GameObject.Destroy (this.go);
 	}
 
 	void OnClick(){
