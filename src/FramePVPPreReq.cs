@@ -50,7 +50,6 @@ public class FramePVPPreReq : UIFrame {
   private void onConnectClick(GameObject go) {
     btnConnect.interactable = false;
     fbmanager.CallFBLogin();
-    Close();
   }
 
   private void OnLoginComplete() {

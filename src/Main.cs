@@ -744,6 +744,7 @@ public class Main : MonoBehaviour, ISceneManager
         EffectTemplates.InitFromJSON(((TextAsset)Resources.Load("Data/Templates/EffectTemplates.json")).text);
         TalentTemplates.InitFromJSON(((TextAsset)Resources.Load("Data/Templates/TalentTemplates.json")).text);
         AIRuleset.InitFromJSON(((TextAsset)Resources.Load("Data/Templates/RedbullAI.json")).text);
+        CutScenes.InitFromJSON(((TextAsset)Resources.Load("Data/Templates/CutScenes.json")).text);
         GameData.Init("", false);
         
         Load(firstScene);

@@ -37,6 +37,7 @@ public class SceneMap : Scene, ICommandHandler
         me = dataManager.PlayerData; // setup
         session = Session.GetInstance();
         fb = FBManager.GetInstance();
+        fb.RequestsUpdated += OnAppUsersLoaded;
 		
         IAPStore.OnPurchaseSuccess += ProductPurchased;
         audioman = AudioMan.GetInstance();
@@ -302,6 +303,7 @@ public class SceneMap : Scene, ICommandHandler
     {
         dataManager.PlayerDataUpdated -= PlayerDataUpdated;
         dataManager.FriendsDataLoaded -= OnFriendsLoaded;
+        fb.RequestsUpdated -= OnAppUsersLoaded;
         IAPStore.OnPurchaseSuccess -= ProductPurchased;
 
 

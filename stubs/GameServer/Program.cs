@@ -1,4 +1,4 @@
-// Stand-in for the game's web server (hosts gameservice.example, gameserver.example and content.example):
+// Stand-in for the game's web server (hosts gameservice.example, gameserver.example, content.example, and graph.facebook.com's profile pictures):
 // answers the requests the game's DataManager posts (form field "data" = JSON of a DBRequest; the
 // answers as the DBResponse classes read them), keeps players, saves, PvP and support tickets in a JSON state file,
 // and serves the content zip the Loader downloads. Settings: GAME_SERVER (listen URL, default
@@ -108,6 +108,8 @@ public static class Program
 			Reply(ctx, "application/zip", ContentZip());
 			return;
 		}
+		// Profile pictures (graph.facebook.com/<FB id>/picture): a blank picture for every user.
+		if (ctx.Request.HttpMethod == "GET" && path.EndsWith("/picture")) { Reply(ctx, "image/png", BlankPng); return; }
 		string data = ctx.Request.HttpMethod == "POST" ? FormData(ctx.Request) : null;
 		if (data == null) { Reply(ctx, "text/plain", "Not found", 404); return; }
 		JObject req = JObject.Parse(data);
@@ -307,6 +309,16 @@ public static class Program
 			if (i.Slot != EquipSlots.Body) textures.Add(slot + i.fileTexture);
 			else if (i.GenderNeutral) textures.Add(slot + "N/" + i.fileTexture);
 			else { textures.Add(slot + "M/" + i.fileTexture); textures.Add(slot + "F/" + i.fileTexture); }
+		}
+		// The character's eye and hair textures (the names the game's CustomizationOptions builds).
+		for (int n = 0; n <= 12; n++)
+		{
+			if (n >= 1 && n <= 8) textures.Add("Data/Character/Hair/N/Hair_N_" + n + ".png");
+			foreach (string g in new[] { "M", "F" })
+			{
+				if (n <= 5) textures.Add("Data/Character/Eyes/" + g + "/eyes_" + (g == "M" ? "male_" : "female_") + n + ".png");
+				if (n >= 1) textures.Add("Data/Character/Hair/" + g + "/Hair_" + g + "_" + n + ".png");
+			}
 		}
 		foreach (string t in textures)
 			foreach (string small in new[] { "", "Small" })

@@ -116,6 +116,17 @@ namespace UnityEngine
 
         internal class Invocation { public MonoBehaviour owner; public string method; public double at; }
 
+        /// <summary>Waits for the background work in flight (tasks the game starts, e.g. skeleton parsing) as a device's frame time would, so runs repeat.</summary>
+        static void SettleWork()
+        {
+            System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+            System.Threading.SpinWait.SpinUntil(() =>
+            {
+                System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
+                return free == max && System.Threading.ThreadPool.PendingWorkItemCount == 0;
+            }, 10000);
+        }
+
         /// <summary>Runs one frame: time, input, FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, destroys, scene loads.</summary>
         public static void Frame()
         {
@@ -126,7 +137,7 @@ namespace UnityEngine
                 Time.deltaTime = FrameStep * Time.timeScale;
                 Time.timeD += Time.deltaTime;
                 Time.realD += FrameStep;
-                if (WaitForWeb) WWW.Settle();
+                if (WaitForWeb) { WWW.Settle(); SettleWork(); }
                 Input.NextFrame();
                 tick++;
                 while (Time.fixedDeltaTime > 0 && Time.fixedD + Time.fixedDeltaTime <= Time.timeD + 1e-6)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources (files under GAME_ROOT/src/Resources as TextAssets, blank placeholders for the rest).
+// Stand-in for the Unity engine (UnityEngine): Resources (files under GAME_ROOT/src/Resources as TextAssets, or as the fields of the ScriptableObject named like the file; blank placeholders for the rest).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -50,10 +50,16 @@ namespace UnityEngine
         {
             string file = FindFile(path);
             Type type = systemTypeInstance;
-            if (type == typeof(Object)) type = file != null ? typeof(TextAsset) : Guess(path);
+            if (type == typeof(Object)) type = file != null ? Engine.TypeNamed(Path.GetFileName(path), typeof(ScriptableObject)) ?? typeof(TextAsset) : Guess(path);
             if (cache.TryGetValue((path, type), out Object o) && !Object.IsNull(o)) return o;
             string leaf = Path.GetFileNameWithoutExtension(path);
             if (file != null && type == typeof(TextAsset)) o = new TextAsset(File.ReadAllBytes(file)) { name = leaf };
+            else if (file != null && typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                o = ScriptableObject.CreateInstance(type);
+                Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), o);
+                o.name = leaf;
+            }
             else o = Placeholder(type, leaf);
             return cache[(path, type)] = o;
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm doing real HTTP in the background (game hosts sent to GAME_SERVER), file:// and plain paths read locally.
+// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm doing real HTTP in the background (game hosts and profile pictures sent to GAME_SERVER), file:// and plain paths read locally.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,7 +23,7 @@ namespace UnityEngine
     public partial class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
-        static readonly string[] gameHosts = { "gameservice.example", "gameserver.example", "content.example" };
+        static readonly string[] gameHosts = { "gameservice.example", "gameserver.example", "content.example", "graph.facebook.com" };
         static readonly List<Task> pending = new List<Task>();
         volatile bool done;
         byte[] data = new byte[0];
