@@ -1,5 +1,5 @@
 // The engine's part at start, as the scenes "Loader" and "Main" held it: their root objects, then
-// the frame loop driven by typed lines (frames N, click PATH, type PATH TEXT, tap X Y, drag X1 Y1 X2 Y2 STEPS, key NAME, screen, quit).
+// the frame loop driven by typed lines (frames N, click PATH, type PATH TEXT, tap X Y, drag X1 Y1 X2 Y2 STEPS [X3 Y3 ...], key NAME, screen, quit).
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -64,11 +64,16 @@ public static class Host
                     else field.GetComponent<InputField>().text = words.Length > 2 ? words[2] : "";
                     break;
                 case "tap": Engine.Tap(float.Parse(words[1]), float.Parse(words[2])); break;
-                case "drag": string[] d = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries); Engine.Drag(float.Parse(d[1]), float.Parse(d[2]), float.Parse(d[3]), float.Parse(d[4]), int.Parse(d[5])); break;
+                case "drag":
+                    string[] d = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    var points = new System.Collections.Generic.List<Vector2> { new Vector2(float.Parse(d[1]), float.Parse(d[2])), new Vector2(float.Parse(d[3]), float.Parse(d[4])) };
+                    for (int i = 6; i + 1 < d.Length; i += 2) points.Add(new Vector2(float.Parse(d[i]), float.Parse(d[i + 1])));
+                    Engine.Drag(int.Parse(d[5]), points.ToArray());
+                    break;
                 case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
                 case "screen": Console.Write(Engine.Dump()); break;
                 case "quit": return;
-                default: Console.WriteLine("commands: frames N, click PATH, type PATH TEXT, tap X Y, drag X1 Y1 X2 Y2 STEPS, key NAME, screen, quit"); break;
+                default: Console.WriteLine("commands: frames N, click PATH, type PATH TEXT, tap X Y, drag X1 Y1 X2 Y2 STEPS [X3 Y3 ...], key NAME, screen, quit"); break;
             }
         }
         while (!Engine.QuitRequested) Engine.Frame();

@@ -159,6 +159,7 @@ public class DataManagerMobile : DataManager
 		// The handler is attached last, so a login callback only runs once the stores and player
 		// data are loaded.
 		FBManager.FBLoginCompleted += OnLoginCompleted;
+		FBManager.FBLoggedOut += () => OnLoggedOut(this, EventArgs.Empty);
 	}
 
 	public event Action SyncBegin;

@@ -71,16 +71,16 @@ public class FrameOption : TweenUIFrame, IPointerEnterHandler, IPointerExitHandl
         
         var panel = go.GetComponent<UIPanel>();
 
-        grid = wrapper.transform.Find("Anchor/PanelClip/OptionsContents/Grid").GetComponent<VerticalLayoutGroup>();
+        grid = go.transform.Find("Anchor/PanelClip/OptionsContents/Grid").GetComponent<VerticalLayoutGroup>();
         
-        btnClose = wrapper.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
+        btnClose = go.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
         btnClose.onClick.AddListener(() => { this.onCloseClick(btnClose.gameObject); });
         
-        btnQuality = wrapper.transform.Find("Anchor/ButtonQuality").GetComponent<Button>();
+        btnQuality = go.transform.Find("Anchor/ButtonQuality").GetComponent<Button>();
         btnQuality.onClick.AddListener(() => { this.onQualityClick(btnQuality.gameObject); });
         
-        labelQuality = wrapper.transform.Find("Anchor/ButtonQuality/LabelQuality").GetComponent<Text>();
-        qualityText = wrapper.transform.Find("Anchor/ButtonQuality/Label").GetComponent<Text>();
+        labelQuality = go.transform.Find("Anchor/ButtonQuality/LabelQuality").GetComponent<Text>();
+        qualityText = go.transform.Find("Anchor/ButtonQuality/Label").GetComponent<Text>();
 
         // Called before InitOptions, which sets it again at its end.
         setQualityText();

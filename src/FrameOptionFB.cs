@@ -29,13 +29,13 @@ public class FrameOptionFB : TweenUIFrame
 		
 		var panel = go.GetComponent<UIPanel>();
 		
-		btnAction = wrapper.transform.Find("Anchor/ButtonAction").GetComponent<Button>();
+		btnAction = go.transform.Find("Anchor/ButtonAction").GetComponent<Button>();
         btnAction.onClick.AddListener(() => { this.onActionClick(btnAction.gameObject); });
 
-        btnClose = wrapper.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
+        btnClose = go.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
 		btnClose.onClick.AddListener(() => { this.onCloseClick(btnClose.gameObject); });
 
-		lblDescription = wrapper.transform.Find ( "Anchor/LabelDescription" ).GetComponent < Text > ();
+		lblDescription = go.transform.Find ( "Anchor/LabelDescription" ).GetComponent < Text > ();
 	}
 
 	private void onActionClick ( GameObject go )

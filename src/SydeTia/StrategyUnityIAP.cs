@@ -7,8 +7,8 @@ namespace SydeTia
 {
     /// <summary>
     /// Store backend over the engine's store (Unity IAP). The products are the settings' definitions.
-    /// A purchase is reported, then validated by its receipt; only a valid receipt delivers the
-    /// product, and a consumable is consumed straight after.
+    /// A purchase is reported (a non-consumable's receipt saved), then validated by its receipt; only
+    /// a valid receipt delivers the product, and a consumable is consumed straight after.
     /// </summary>
     public class StrategyUnityIAP : BillingStrategy
     {
@@ -141,6 +141,9 @@ namespace SydeTia
         {
             ITransaction t = new UnityIAPTransaction(p);
             transactions.Add(t);
+            // A non-consumable's receipt is kept (re-applied at character creation, sent by the account link).
+            if (p.type == ProductType.NonConsumable)
+                ((DataManagerMobile)DataManager.GetInstance()).AddTransaction(new DBEntities.IOSTransaction { type = p.id, Receipt = p.receipt, TransactionID = p.transactionID });
             if (OnPurchaseSuccess != null)
                 OnPurchaseSuccess(t);
             ValidatePurchase(t);

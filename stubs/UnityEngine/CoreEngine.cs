@@ -81,11 +81,14 @@ namespace UnityEngine
         /// <summary>Pointer (mouse button 0 and touch 0) down at a screen position (origin bottom left) in the next frame, up in the one after.</summary>
         public static void Tap(float x, float y) { Drag(x, y, x, y, 0); }
         /// <summary>Pointer down at (x1,y1), moved over the given number of frames to (x2,y2), then up.</summary>
-        public static void Drag(float x1, float y1, float x2, float y2, int steps)
+        public static void Drag(float x1, float y1, float x2, float y2, int steps) { Drag(steps, new Vector2(x1, y1), new Vector2(x2, y2)); }
+        /// <summary>Pointer down at the first point, moved through the others (the given number of frames a segment), then up at the last.</summary>
+        public static void Drag(int steps, params Vector2[] points)
         {
-            Input.Queue(TouchPhase.Began, new Vector2(x1, y1));
-            for (int i = 1; i <= steps; i++) Input.Queue(TouchPhase.Moved, Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps));
-            Input.Queue(TouchPhase.Ended, new Vector2(x2, y2));
+            Input.Queue(TouchPhase.Began, points[0]);
+            for (int p = 1; p < points.Length; p++)
+                for (int i = 1; i <= steps; i++) Input.Queue(TouchPhase.Moved, Vector2.Lerp(points[p - 1], points[p], (float)i / steps));
+            Input.Queue(TouchPhase.Ended, points[points.Length - 1]);
         }
         /// <summary>Holds a key down for the next frame (GetKeyDown/GetKey), released in the one after (GetKeyUp).</summary>
         public static void PressKey(KeyCode key) { Input.QueueKey(key); }

@@ -163,7 +163,15 @@ namespace UnityEngine
             if (!name.Contains("/")) return Engine.all.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
             bool rooted = name.StartsWith("/");
             string[] parts = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            return Engine.all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && Engine.EndsWithPath(g, parts, rooted));
+            GameObject found = Engine.all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && Engine.EndsWithPath(g, parts, rooted));
+            // A placeholder below the first part of the path (a loaded prefab, not a root that frames are added to) answers
+            // the rest as its transform.Find does: the prefab held those children.
+            for (int i = parts.Length - 1; found == null && i > 1; i--)
+            {
+                GameObject head = Engine.all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.isPlaceholder && Engine.EndsWithPath(g, parts.Take(i).ToArray(), rooted));
+                if (head != null) return head.transform.Find(string.Join("/", parts.Skip(i))).gameObject;
+            }
+            return found;
         }
 
         internal override void DestroyNow()

@@ -6,6 +6,45 @@ using Xunit;
 
 public class PvpTests
 {
+    const string Board = "UIRoot/PanelLeaderboard/", Name = "UIRoot/PanelPVPName/Anchor/";
+    const string SaveName = "click UIRoot/PanelMapMenu/ButtonPVP;frames 30;click " + Name + "ButtonRandom;click " + Name + "ButtonSave;frames 30";
+
+    static JObject Friends(params string[] ids)
+    {
+        return new JObject { ["friends"] = new JArray(ids.Select(id => new JObject { ["id"] = id, ["name"] = "Player " + id })), ["requests"] = new JArray() };
+    }
+
+    static JObject ServerPlayer(string fbid) => (JObject)JObject.Parse(File.ReadAllText(GameRun.ServerData))["Players"].First(p => (string)p["FBID"] == fbid);
+
+    [Fact]
+    public void AGuestSignsInForPvpPicksANameAndSeesTheWorldAndFriendsBoardsInsultsAndTitles()
+    {
+        string rival = LivesMailTests.NewPlayer("1512");
+        GameRun.Play(rival, LivesMailTests.Map + ";" + SaveName, "1512");
+        JObject named = ServerPlayer("1512");
+        string rivalName = PVPNames.GetName((int)named["Name1"], (int)named["Name2"], (int)named["Name3"]);
+
+        string data = LivesMailTests.NewPlayer("1511", Friends("1512"));
+        string run = GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 700;click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 30;"
+            + "click UIRoot/PanelMapMenu/ButtonPVP;frames 30;screen;click UIRoot/PanelPVPPreReq/Fore/ButtonConnect;frames 60;"
+            + "click " + Name + "Name1/ButtonNext;click " + Name + "Name3/ButtonPrev;screen;click " + Name + "ButtonSave;frames 30;screen;"
+            + "click " + Board + "Top/ButtonFriends;frames 5;screen;click " + Board + "PanelClip/PanelClipContents/Grid/UserRank0;frames 30;screen;"
+            + "click UIRoot/PanelInsult/Top/ButtonClose;frames 30;click " + Board + "Bottom/ButtonTitles;frames 30;screen", "1511");
+        string[] screens = run.Split("Main Camera");
+        Assert.Contains("PanelPVPPreReq", screens[1]);
+        string mine = PVPNames.GetName(1, 0, PVPNames.NameList3.Count - 1);
+        Assert.Contains("NameFull\n        Label \"" + mine + "\"", screens[2]);
+        Assert.Contains("LabelPVPName \"" + mine + "\"", screens[3]);
+        Assert.Contains("LabelPVPName \"" + rivalName + "\"", screens[3]);
+        Assert.Contains("LabelRank \"PvP Title - Untested\"", screens[3]);
+        Assert.Contains("LabelPVPName \"Player 1512\"", screens[4]);
+        Assert.DoesNotContain(rivalName, screens[4]);
+        Assert.Contains("LabelName \"" + rivalName + " says...\"", screens[5]);
+        Assert.Contains("2. Arena Rookie\\n", screens[6]);
+        Assert.Contains("LabelTotalTrophies \"Total Trophies: 0\"", screens[6]);
+        JObject me = ServerPlayer("1511");
+        Assert.Equal(new[] { 1, 0, PVPNames.NameList3.Count - 1 }, new[] { (int)me["Name1"], (int)me["Name2"], (int)me["Name3"] });
+    }
     [Fact]
     public void TheRankIsTheHighestTitleReachedAndARankUpIsAWinThatCrossesAThreshold()
     {

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DBEntities;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class MapTests
+{
+    const string Quest = "UIRoot/PanelQuest/Center/Quest/";
+    /// <summary>A later start of a guest with a character: Play, the sign-in popup closed, the map, its first-visit tip closed.</summary>
+    const string ToMap = "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup + "ButtonClose;frames 150;screen;"
+        + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5;";
+    static string Node(int id) => "click scene/Map_wrapper/1Story/Quest_" + id + ";frames 30;";
+
+    /// <summary>A new guest: the content download, Play, the sign-in popup closed, the character made (the first battle starts), then these lines.</summary>
+    static string NewGuest(string data, string lines) => GameRun.Play(data, GameRun.Download + ";click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click "
+        + GameRun.Popup + "ButtonClose;frames 30;click UIRoot/CharCreatePanel(Clone)/BottomPanel/btnOkay;frames 60" + lines);
+
+    static readonly Lazy<string> Created = new Lazy<string>(() => { string d = GameRun.NewData(); NewGuest(d, ""); return d; });
+
+    /// <summary>A copy of one new guest's data folder, its stored player changed by edit.</summary>
+    static string Player(Action<JObject> edit = null)
+    {
+        string data = GameRun.NewData();
+        foreach (string f in Directory.GetFiles(Created.Value, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(data, Path.GetRelativePath(Created.Value, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
+        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
+        JArray players = JArray.Parse(File.ReadAllText(file));
+        edit?.Invoke((JObject)players[0]);
+        File.WriteAllText(file, players.ToString());
+        return data;
+    }
+
+    /// <summary>Quest progress bytes from quest 1 on (quest 1 and 2 turned in: 2, 3).</summary>
+    static Action<JObject> Quests(params byte[] progress) => p => { byte[] q = (byte[])p["Quests"]; progress.CopyTo(q, 1); p["Quests"] = q; };
+
+    static string[] Screens(string run) => run.Split("\nMain Camera\n").Skip(1).ToArray();
+
+    [Fact]
+    public void TheFirstBattleShowsItsTipAndItsTutorialStepsAdvanceWithTheGemPicks()
+    {
+        string[] s = Screens(NewGuest(GameRun.NewData(), ";screen;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 5;drag 400 80 860 80 28;frames 150;screen"));
+        Assert.Contains("LabelText \"<color=#FFCC00FF>Tip: </color>Drag across three or more matching gems to attack.\"", s[0]);
+        Assert.Contains("UITutorialText(Clone) \"Drag across the three swords to attack!\"", s[0]);
+        Assert.Contains("UITutorialText(Clone) \"Any chain of three or more matching gems works. Defeat the slime!\"", s[1]);
+    }
+
+    [Fact]
+    public void TheMapShowsTheStoriesNodesHeroAndFirstVisitTipWithAQuestInProgressOnItsNode()
+    {
+        string map = Screens(GameRun.Play(Player(Quests(1)), ToMap))[0];
+        Assert.Contains("1Story\n      Quest_1\n        Slider\n      Quest_2\n      Quest_3\n      Shop_1\n      Quest_4\n      Boss_5\n    2Story\n    profile(Clone)", map);
+        Assert.Contains("PanelMapBanner\n    Label \"Greenwood Vale\"", map);
+        Assert.Contains("\"Welcome to the world map. Continue your adventure by pressing red buttons on the path!\"", map);
+    }
+
+    [Fact]
+    public void ANodeOpensItsQuestWhoseButtonBattlesTurnsInAtTheDropCountOrAsksForEnergy()
+    {
+        string[] s = Screens(GameRun.Play(Player(), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 60;screen"));
+        Assert.Contains("LabelObjective \"Defeat the slime <color=#6BC341FF>0/1</color>\"", s[1]);
+        Assert.Contains("MonsterLabel(Clone)\n      Label \"Green Slime (Lvl 1)\"", s[2]);
+
+        string turnIn = Screens(GameRun.Play(Player(Quests(1)), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 30;screen"))[2];
+        Assert.Contains("PanelReward\n", turnIn);
+        Assert.DoesNotContain("Gameboard_wrapper", turnIn);
+
+        string tired = Screens(GameRun.Play(Player(p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; }),
+            ToMap + Node(1) + "click " + Quest + "ButtonBattle;frames 30;screen"))[1];
+        Assert.Contains("PanelEnergy\n", tired);
+        Assert.DoesNotContain("Gameboard_wrapper", tired);
+    }
+
+    [Fact]
+    public void ALockedNodeSavesItsTicketAsksFriendsForKeysAndOpensWithThreeKeysOrAKeyUpgrade()
+    {
+        string data = Player(Quests(2, 3));
+        string locked = Screens(GameRun.Play(data, ToMap + Node(3) + "screen;click " + Quest + "ButtonFriends;frames 60"))[1];
+        Assert.Contains("Until the Next Key\"", locked);
+        Assert.Equal(3, (int)JArray.Parse(File.ReadAllText(Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo")))[0]["NodeTickets"].Single()["NodeID"]);
+        JArray asked = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "facebook.json")))["requests"];
+        Assert.Equal(new[] { "1002", "1003" }, asked.Select(r => (string)r["to"]["id"]));
+        Assert.All(asked, r => Assert.Equal("{\"type\":\"2\", nodeid:\"3 \"}", (string)r["data"]));
+
+        // One friend's ticket and two whole 8-hour windows since the node's last battle make 3 keys.
+        string keys = Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["NodeTickets"] = new JArray(new JObject { ["NodeID"] = 3,
+            ["Tickets"] = new JArray(), ["strTickets"] = new JArray("1002"), ["lastBattleCompleted"] = DateTime.UtcNow.AddHours(-17) }); }), ToMap + Node(3) + "screen"))[1];
+        Assert.Contains("LabelTitle \"You have all 3 Keys!\"", keys);
+        Assert.Contains("ButtonFounder", keys);
+
+        string skeletonKey = Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["Upgrades"] = new byte[] { 0, 0, 0x20, 0, 0, 0, 0, 0 }; }), ToMap + Node(3) + "screen"))[1];
+        Assert.Contains("LabelTitle \"You have all 3 Keys!\"", skeletonKey);
+        Assert.DoesNotContain("ButtonFounder", skeletonKey);
+    }
+
+    [Fact]
+    public void ATurnedInQuestReplaysItsEndingCutSceneWhoseBantersRunOnNextAndEndBackOnTheMap()
+    {
+        const string Next = "click UIRoot/CSRoot/Bottom/ButtonNext;frames 10;";
+        string[] s = Screens(GameRun.Play(Player(Quests(2, 3)), ToMap + Node(2) + "screen;click " + Quest + "CutOne/ButtonReplay0;frames 60;screen;"
+            + Next + Next + "screen;" + Next + Next + "frames 60;screen"));
+        Assert.Contains("ButtonReplay0 \"Replay Ending\"", s[1]);
+        Assert.Contains("BottomBar\n        Label \"<color=#FFCC00FF>Captain Mira</color>The wolves are gone. Thank you, hero!\"", s[2]);
+        Assert.Contains("CS0\n        BG_Forest_A(Clone)", s[2]);
+        Assert.Contains("Label \"<color=#66CCFFFF>Hero</color>Then the vale's shop will open its doors to me.\"", s[3]);
+        Assert.DoesNotContain("CSRoot", s[4]);
+        Assert.Contains("LabelTitle \"Wolves at the Gate\"", s[4]);
+    }
+
+    [Fact]
+    public void OneFreeKeyComesForEachWholeEightHoursSinceTheNodesLastBattleUpToThree()
+    {
+        DateTime t = new DateTime(2026, 1, 1);
+        NodeTicket n = new NodeTicket { lastBattleCompleted = t };
+        Assert.Equal(new[] { 0, 0, 1, 2, 3, 3 }, new[] { -5, 7.9, 8, 17.5, 24, 100 }.Select(h => n.GetTimerTicketCount(t.AddHours(h))));
+        Assert.Equal(2, n.GetTimerTicketCount(t.AddHours(9), 4f));
+    }
+
+    /// <summary>The game's DataManager over one player's quest progress, with no stores behind it.</summary>
+    class Progress : DataManager
+    {
+        public Progress(params byte[] quests) { playerData = new PlayerData { Quests = quests }; }
+        protected override void OnPlayerDataLoaded(List<PlayerData> p) { }
+        protected override void OnGameDataLoaded(string b, List<Item> i, List<NPCData> n, List<Shop> s) { }
+        public override Item GetItem(int id) => null;
+        public override NPCData GetNPCData(int id) => null;
+        public override List<Item> GetAllItems() => null;
+        public override List<Item> GetStoryItems(int id) => null;
+        public override Shop GetShop(int id) => null;
+        public override List<Shop> GetAllShops() => null;
+        public override PlayerData GetPlayerData(int id) => null;
+        public override NodeScores GetNodeScores(int id) => null;
+        protected override void AddLifeDB(DBRequestCallback callback) { }
+    }
+
+    [Fact]
+    public void AQuestIsCompleteAtItsDropCountAndTurnedInOnlyPastIt()
+    {
+        Progress db = new Progress(0, 1, 2, 3, 9);
+        Quest[] q = Enumerable.Range(1, 4).Select(id => new Quest { ID = id, DropCount = 2, db = db }).ToArray();
+        Assert.Equal(new[] { false, true, true, true }, q.Select(x => x.IsComplete()));
+        Assert.Equal(new[] { false, false, true, true }, q.Select(x => x.IsTurnedIn()));
+        Assert.Equal(new[] { 0.5f, 1f, 1f, 1f }, q.Select(x => x.GetQuestProgress()));
+    }
+}
