@@ -27,6 +27,7 @@ public static class Host
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            camera.AddComponent<CameraJitter>();
             GameObject uiCamera = new GameObject("UICamera");
             uiCamera.AddComponent<Camera>();
             uiCamera.AddComponent<UICamera>();

@@ -260,7 +260,7 @@ public class Entity
         if (!effect.template.isParallel) { // Checks if this effect cannot be applied on "top" of another effect
             foreach (Effect cur in effects) {
                 if (cur.template.name == effect.template.name) {
-                    cur.duration = effect.duration;
+                    cur.duration = cur.turnsRemaining = effect.duration;
                     addNewEffect = false; // Signals that we would extend a pre-existing effect instead.
                     
                     // Weapon/Magic/Pot/Pet that implement duration but not stack adjustment such as AP Control

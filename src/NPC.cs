@@ -25,7 +25,7 @@ public class NPC : Entity {
         // stay this turn and are pruned on the next call.
         Dictionary<string, int> cooldown = cooldowns.ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
         foreach (KeyValuePair<string, int> kvp in cooldown) {
-            aiRules = aiRules.Where(p => p.action != kvp.Key).ToList();
+            aiRules = aiRules.Where(p => SpellTemplates.Get(p.spell).name != kvp.Key).ToList();
             cooldowns[kvp.Key]--;
         }
 
@@ -115,9 +115,9 @@ public class NPC : Entity {
 
                     case "turn count":
                         if (test.valueType == "int") {
-                            // The value is parsed but not compared, so this test passes whenever
-                            // it parses as an int.
                             val = int.Parse(test.value);
+                            if (!DefinedTests.intTest(test.test, val, SceneGame.TURN_CURRENT))
+                                return false;
                         } else {
                             // Invalid condition : False;
                             return false;

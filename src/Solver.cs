@@ -117,7 +117,7 @@ public class Solver
 			selectionStrength = left.statsCurrent.weapon;
 		}
 		
-		if (c.selectionType == GemTypes.Magic)
+		else if (c.selectionType == GemTypes.Magic)
 		{
 			selectionStrength = left.statsCurrent.magic;
 		}
@@ -131,8 +131,6 @@ public class Solver
 		}
 		else
 		{	//if we ended up here, we have a PERFECT gem, so take the max value.
-			// Any selection that is not magic, pet or potion lands here, including weapon, which
-			// overwrites the weapon value set above with the strongest stat.
 			selectionStrength = Mathf.Max(Mathf.Max(left.statsCurrent.weapon,left.statsCurrent.magic),Mathf.Max(left.statsCurrent.pet,left.statsCurrent.potion));
 		}
 

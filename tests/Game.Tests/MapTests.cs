@@ -52,29 +52,35 @@ public class MapTests
     }
 
     [Fact]
-    public void TheMapShowsTheStoriesNodesHeroAndFirstVisitTipWithAQuestInProgressOnItsNode()
+    public void TheMapShowsTheStoriesNodesHeroAndFirstVisitTipWithAQuestInProgressOnItsNodeAndALevelLockOnTheBoss()
     {
-        string map = Screens(GameRun.Play(Player(Quests(1)), ToMap))[0];
+        string[] s = Screens(GameRun.Play(Player(Quests(1)), ToMap + "click scene/Map_wrapper/1Story/Boss_5;frames 30;screen"));
+        string map = s[0];
         Assert.Contains("1Story\n      Quest_1\n        Slider\n      Quest_2\n      Quest_3\n      Shop_1\n      Quest_4\n      Boss_5\n    2Story\n    profile(Clone)", map);
         Assert.Contains("PanelMapBanner\n    Label \"Greenwood Vale\"", map);
         Assert.Contains("\"Welcome to the world map. Continue your adventure by pressing red buttons on the path!\"", map);
+        Assert.Contains("LabelObjectiveTitle \"You must be level 4 to unlock this battle. Complete more quests to level up!\"\n        Locked\n          LabelLocked \"Quest #5 is locked.\"", s[1]);
+        Assert.DoesNotContain("ButtonBattle", s[1]);
     }
 
     [Fact]
-    public void ANodeOpensItsQuestWhoseButtonBattlesTurnsInAtTheDropCountOrAsksForEnergy()
+    public void ANodeOpensItsQuestWhoseButtonBattlesTurnsInAtTheDropCountOrAsksForEnergyAndAShopNodeOpensTheShop()
     {
         string[] s = Screens(GameRun.Play(Player(), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 60;screen"));
         Assert.Contains("LabelObjective \"Defeat the slime <color=#6BC341FF>0/1</color>\"", s[1]);
         Assert.Contains("MonsterLabel(Clone)\n      Label \"Green Slime (Lvl 1)\"", s[2]);
 
-        string turnIn = Screens(GameRun.Play(Player(Quests(1)), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 30;screen"))[2];
-        Assert.Contains("PanelReward\n", turnIn);
-        Assert.DoesNotContain("Gameboard_wrapper", turnIn);
+        string[] turnIn = Screens(GameRun.Play(Player(Quests(1)), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 30;screen"));
+        Assert.Contains("ButtonBattle\n          Label \"TURN IN!\"", turnIn[1]);
+        Assert.Contains("PanelReward\n", turnIn[2]);
+        Assert.DoesNotContain("Gameboard_wrapper", turnIn[2]);
 
-        string tired = Screens(GameRun.Play(Player(p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; }),
-            ToMap + Node(1) + "click " + Quest + "ButtonBattle;frames 30;screen"))[1];
-        Assert.Contains("PanelEnergy\n", tired);
-        Assert.DoesNotContain("Gameboard_wrapper", tired);
+        string[] tired = Screens(GameRun.Play(Player(p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; }),
+            ToMap + Node(1) + "click " + Quest + "ButtonBattle;frames 30;screen;click UIRoot/PanelEnergy/Anchor/ButtonClose;frames 5;"
+            + "click scene/Map_wrapper/1Story/Shop_1;frames 30;screen"));
+        Assert.Contains("PanelEnergy\n", tired[1]);
+        Assert.DoesNotContain("Gameboard_wrapper", tired[1]);
+        Assert.Contains("UIRoot\n  PanelShop\n", tired[2]);
     }
 
     [Fact]
