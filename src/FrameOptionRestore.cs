@@ -24,10 +24,10 @@ public class FrameOptionRestore : TweenUIFrame
 
         base.Init(name, parent, go);
 
-        this.btnRestore = wrapper.transform.Find("Anchor/ButtonAction").GetComponent<Button>();
+        this.btnRestore = go.transform.Find("Anchor/ButtonAction").GetComponent<Button>();
         this.btnRestore.onClick.AddListener(() => { this.onActionClick(btnRestore.gameObject); });
 
-        this.btnClose = wrapper.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
+        this.btnClose = go.transform.Find("Anchor/ButtonClose").GetComponent<Button>();
         this.btnClose.onClick.AddListener(() => { this.onCloseClick(btnClose.gameObject); });
     }
 

@@ -305,7 +305,7 @@ public class FrameShopUI : FullScreenUIFrame
 	private void OnGetGoldClick(GameObject go)
 	{	
 		AudioMan.GetInstance().play ("btn-click");
-		UIManager.GetInstance().Recevier(new CommandLoadStore(this, "gold"));
+		UIManager.GetInstance().Recevier(new CommandLoadStore(this, "GOLD"));
 	}
 	
 	private void OnAllSortClick(GameObject go)

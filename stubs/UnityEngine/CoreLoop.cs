@@ -119,12 +119,15 @@ namespace UnityEngine
         /// <summary>Waits for the background work in flight (tasks the game starts, e.g. skeleton parsing) as a device's frame time would, so runs repeat.</summary>
         static void SettleWork()
         {
+            System.Threading.SpinWait.SpinUntil(() => PoolBusy() <= outsideBusy && System.Threading.ThreadPool.PendingWorkItemCount == 0, 10000);
+        }
+        /// <summary>Pool threads busy outside the game (a test runner's own, counted at Reset): a frame does not wait for them.</summary>
+        internal static int outsideBusy;
+        internal static int PoolBusy()
+        {
             System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
-            System.Threading.SpinWait.SpinUntil(() =>
-            {
-                System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
-                return free == max && System.Threading.ThreadPool.PendingWorkItemCount == 0;
-            }, 10000);
+            System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
+            return max - free;
         }
 
         /// <summary>Runs one frame: time, input, FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, destroys, scene loads.</summary>

@@ -64,6 +64,33 @@ public class BattleTests
     static string[] Screens(string run) => run.Split("\nMain Camera\n").Skip(1).ToArray();
     static int Count(string screen, string name) => Regex.Matches(screen, Regex.Escape(name)).Count;
     static int Label(string screen, string name) => int.Parse(Regex.Match(screen, name + " \"\\+?(\\d+)").Groups[1].Value);
+    /// <summary>A later start to the map (Play, the sign-in popup closed, the map's tip closed), then a node's battle.</summary>
+    static string Battle(string node) => "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup + "ButtonClose;frames 150;"
+        + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5;click scene/Map_wrapper/1Story/" + node + ";frames 30;"
+        + "click UIRoot/PanelQuest/Center/Quest/ButtonBattle;frames 60;screen;";
+
+    static readonly Lazy<string> Created = new Lazy<string>(() => { string d = GameRun.NewData(); GameRun.Play(d, NewGuest); return d; });
+    /// <summary>A copy of a new player's data with the stored level, quests turned in (progress DropCount + 1 from quest 1 on) and stat points.</summary>
+    static string Player(int level, byte[] turnedIn, int stats)
+    {
+        string data = GameRun.NewData();
+        foreach (string f in Directory.GetFiles(Created.Value, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(data, Path.GetRelativePath(Created.Value, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
+        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
+        JArray players = JArray.Parse(File.ReadAllText(file));
+        byte[] quests = (byte[])players[0]["Quests"];
+        turnedIn.CopyTo(quests, 1);
+        players[0]["Quests"] = quests;
+        players[0]["Level"] = level;
+        foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet", "StatPotion", "StatHP" }) players[0][stat] = stats;
+        File.WriteAllText(file, players.ToString());
+        return data;
+    }
+
     static JObject Stored(string data) => (JObject)JArray.Parse(File.ReadAllText(Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo")))[0];
 
     /// <summary>One new player's first battle: set up, the tutorial's three swords, then won; the victory's Continue, the
@@ -130,20 +157,8 @@ public class BattleTests
     [Fact]
     public void LosingTheDifficultQuestPaysAFewGoldSpendsALifeAndItsShopButtonOpensTheShop()
     {
-        // A new player's data after the first battle's turn-in: level 2, quest 1 turned in.
-        string data = GameRun.NewData();
-        GameRun.Play(data, NewGuest);
-        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
-        JArray players = JArray.Parse(File.ReadAllText(file));
-        byte[] quests = (byte[])players[0]["Quests"];
-        quests[1] = 2;
-        players[0]["Quests"] = quests;
-        players[0]["Level"] = 2;
-        File.WriteAllText(file, players.ToString());
-
-        string[] s = Screens(GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup + "ButtonClose;frames 150;"
-            + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5;click scene/Map_wrapper/1Story/Quest_2;frames 30;"
-            + "click UIRoot/PanelQuest/Center/Quest/ButtonBattle;frames 60;screen;" + Sweeps(30, true) + ";frames 60;screen;"
+        string data = Player(2, new byte[] { 2 }, 0); // the first quest turned in
+        string[] s = Screens(GameRun.Play(data, Battle("Quest_2") + Sweeps(30, true) + ";frames 60;screen;"
             + "click UIRoot/PanelDefeat/Center/ButtonShop;frames 100;screen"));
         Assert.Matches("Label \"(Grey Wolf|Wolf Whisperer) \\(Lvl 2\\)\"", s[0]); // the quest's two battles, by weight
         Assert.Contains("PanelDefeat\n    Center\n      GoldXP\n", s[1]);
@@ -153,5 +168,20 @@ public class BattleTests
         JObject p = Stored(data);
         Assert.Equal(gold, (int)p["Gold"]);
         Assert.Equal(24, (int)p["Lives"]);
+    }
+
+    [Fact]
+    public void TheBossVictoryOffersAPhotoOfTheWinnerOverTheLoser()
+    {
+        string data = Player(4, new byte[] { 2, 3, 4, 3 }, 400); // the story's four quests turned in, a strong hero
+        string[] s = Screens(GameRun.Play(data, Battle("Boss_5") + Sweeps(15, false) + ";frames 60;screen;"
+            + "click UIRoot/PanelVictory/Center/ButtonPhoto;frames 30;screen;click UIRoot/PanelPhotoOp1(Clone)/btnClose;frames 30;screen"));
+        Assert.Contains("Label \"Ogre King (Lvl 4)\"", s[0]);
+        Assert.Contains("LabelObjective \"Defeat the Ogre King - Complete!\"", s[1]);
+        Assert.Contains("      ButtonPhoto\n", s[1]);
+        Assert.Contains("NameLabel \"Hero Vs Ogre King\"", s[2]);
+        Assert.Contains("    ClipPanel\n      BGLogo\n      Winner\n      Loser\n", s[2]);
+        Assert.DoesNotContain("PanelPhotoOp", s[3]);
+        Assert.Contains("PanelVictory", s[3]);
     }
 }

@@ -32,7 +32,7 @@ public class ShopTests
     public void ShopSaysNotEnoughGoldThenBuysWithGoldAndEquipsWhatIsOwned()
     {
         string data = NewPlayer();
-        string open = ToMap + ";click UIRoot/PanelGameMenu/ButtonShop;frames 30;click " + Shop + "Item_0;frames 30;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 1;screen";
+        string open = ToMap + ";click UIRoot/PanelGameMenu/ButtonShop;frames 30;screen;click " + Shop + "Item_0;frames 30;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 1;screen";
         string poor = GameRun.Play(data, open);
         Assert.Contains("Greenwood Vale Items\\n0/6", poor);
         Assert.Contains("Label \"Not Enough Gold!\"", poor);
@@ -41,9 +41,10 @@ public class ShopTests
         List<PlayerData> saved = JsonConvert.DeserializeObject<List<PlayerData>>(File.ReadAllText(PlayerFile(data)));
         saved[0].Gold = 1000;
         File.WriteAllText(PlayerFile(data), JsonConvert.SerializeObject(saved));
-        string rich = GameRun.Play(data, open + ";frames 30;screen;click UIRoot/PanelItemPurchase/Anchor/GlowPanel/Quad;frames 30;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 10;screen");
+        string rich = GameRun.Play(data, open + ";frames 30;screen;click UIRoot/PanelItemPurchase/Anchor/GlowPanel/Quad;frames 30;screen;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 10;screen");
         Assert.Contains("LabelItemName \"Ranger Mail\"", rich);
-        Assert.Contains("Item Equipped Successfully!", rich);
+        Assert.Contains("Label \"EQUIP\"", rich);
+        Assert.Contains("LabelCost \"Equipped\"", rich.Substring(rich.LastIndexOf("PanelPreview")));
         PlayerData p = Stored(data);
         Assert.Equal(850, p.Gold);
         Assert.True(p.HasItem(p.Armor) && p.Armor != saved[0].Armor);
@@ -53,8 +54,8 @@ public class ShopTests
     public void StorePurchasesEndUnpaidAndGrantNothing()
     {
         string data = NewPlayer();
-        string run = GameRun.Play(data, ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Menu + "ButtonBuyGold;frames 30;click UIRoot/PanelGold/Anchor/Panel/Package2/ButtonBuy;frames 10;screen"
-            + ";click UIRoot/PanelGameMenu/ButtonEnergy;frames 30;click UIRoot/PanelEnergy/Anchor/ButtonBuy;frames 30;click UIRoot/PanelStore/Anchor/ButtonBuy;frames 10;screen");
+        string run = GameRun.Play(data, ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Menu + "ButtonBuyGold;frames 30;screen;click UIRoot/PanelGold/Anchor/Panel/Package2/ButtonBuy;frames 10;screen;click UIRoot/PanelHelper/Anchor/goText/ButtonClose;frames 10;click UIRoot/PanelGold/Top/ButtonClose;frames 10"
+            + ";click UIRoot/PanelGameMenu/ButtonEnergy;frames 30;click UIRoot/PanelEnergy/Anchor/ButtonFounder;frames 30;click UIRoot/PanelStore/Anchor/ButtonBuy;frames 10;screen");
         Assert.Contains("LabelGold \"75,000\"", run);
         Assert.Contains("Transaction could not be completed.\"", run);
         Assert.Contains("Transaction could not be completed. \\nERROR: Failed to complete purchase.", run);
@@ -66,7 +67,7 @@ public class ShopTests
     [Fact]
     public void RestoreFromTheLoginOptionsShowsTheNotice()
     {
-        string run = GameRun.Play(GameRun.NewData(), GameRun.Download + ";click " + GameRun.Buttons + "ButtonOption;frames 30;click UIRoot/Anchor/PanelClip/OptionsContents/Grid/01Option_RestoreTransactions;frames 30;click UIRoot/Anchor/ButtonAction;frames 10;screen");
+        string run = GameRun.Play(GameRun.NewData(), GameRun.Download + ";click " + GameRun.Buttons + "ButtonOption;frames 30;click UIRoot/PanelOption/Anchor/PanelClip/OptionsContents/Grid/01Option_RestoreTransactions;frames 30;click UIRoot/PanelOptionRestore/Anchor/ButtonAction;frames 10;screen");
         Assert.Contains("Attempting to restore purchases, if purchase doesn't show, restart this application and try again.", run);
     }
 
@@ -81,10 +82,26 @@ public class ShopTests
         }
     }
 
+    /// <summary>Runs the in-process game on its own thread: the engine's frame waits for the thread pool to go idle, which a test's pool thread never lets happen.</summary>
+    static void OnOwnThread(Action body)
+    {
+        Exception failed = null;
+        var t = new System.Threading.Thread(() => { try { body(); } catch (Exception e) { failed = e; } });
+        t.Start();
+        t.Join();
+        if (failed != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failed).Throw();
+    }
+
     [Fact]
     public void APaidStoreDeliversByUpgradeIdSavesReceiptsAndTheServerRefusesTheLink()
     {
-        string data = NewPlayer();
+        string data = NewPlayer(), before = Environment.GetEnvironmentVariable("GAME_DATA");
+        try { OnOwnThread(() => PaidStore(data)); }
+        finally { Environment.SetEnvironmentVariable("GAME_DATA", before); }
+    }
+
+    static void PaidStore(string data)
+    {
         Environment.SetEnvironmentVariable("GAME_DATA", data);
         Environment.SetEnvironmentVariable("GAME_SERVER", GameRun.ServerUrl);
         Engine.Reset();
