@@ -23,8 +23,7 @@ public class SolverTests
     {
         PlayerData pd = new PlayerData { StatWeapon = weapon, StatMagic = magic };
         foreach (int id in spells) pd.AddSpell(id);
-        // The game's Player (the server stand-in, also referenced here, has a type of that name).
-        Entity player = (Entity)System.Activator.CreateInstance(typeof(Solver).Assembly.GetType("Player"), pd);
+        Entity player = new Player(pd);
         NPC npc = new NPC(new NPCData { SkeletonTypeID = skeleton });
         npc.statsBaseline = new EntityStatsBaseline { hpMax = 1000, weapon = 50 };
         player.BuildAllStats();
