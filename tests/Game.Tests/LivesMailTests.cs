@@ -39,18 +39,19 @@ public class LivesMailTests
     static JArray Requests(string data) => (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "facebook.json")))["requests"];
 
     [Fact]
-    public void WithNoLivesTheMenuCountsDownAndTheEnergyWindowAsksFriendsAndOffersTheRefill()
+    public void WithNoLivesTheMenuCountsDownAndTheEnergyWindowAsksFriendsAndTheUnpaidRefillAddsNone()
     {
         string data = NewPlayer("1401");
         SetLives(data, 0);
         string run = GameRun.Play(data, Map + ";click UIRoot/PanelGameMenu/ButtonEnergy;frames 30;screen;click UIRoot/PanelEnergy/Anchor/ButtonAsk;frames 10;"
-            + "click UIRoot/PanelEnergy/Anchor/ButtonBuy;frames 30;screen", "1401");
+            + "click UIRoot/PanelEnergy/Anchor/ButtonBuy;frames 30;click UIRoot/PanelStore/Anchor/ButtonBuy;frames 30;screen", "1401");
         Assert.Matches("ButtonEnergy\\s+Count\\s+Label \"0\"\\s+Regen\\s+Label \"\\d\\d:\\d\\d\"", run);
         Assert.Contains("LabelEnergyCount \"0/15\"", run);
         Assert.Contains("LabelEnergyRegen \"Time till next energy - ", run);
         Assert.Equal(new[] { "1002", "1003" }, Requests(data).Where(r => (string)r["from"]["id"] == "1401" && (string)r["data"] == "{\"type\":\"0\"}")
             .Select(r => (string)r["to"]["id"]));
-        Assert.Contains("PanelStore", run);
+        Assert.Contains("Transaction could not be completed.", run);
+        Assert.Contains("Count\n        Label \"0\"", run.Substring(run.LastIndexOf("Main Camera")));
     }
 
     [Fact]

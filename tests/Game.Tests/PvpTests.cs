@@ -45,6 +45,38 @@ public class PvpTests
         JObject me = ServerPlayer("1511");
         Assert.Equal(new[] { 1, 0, PVPNames.NameList3.Count - 1 }, new[] { (int)me["Name1"], (int)me["Name2"], (int)me["Name3"] });
     }
+    /// <summary>Drags across every three gems in a row or column of the 7x6 board (a no-match drag does nothing).</summary>
+    static string Sweep()
+    {
+        var drags = new System.Collections.Generic.List<string>();
+        for (int j = 0; j < 6; j++) for (int i = 0; i < 5; i++) drags.Add($"drag {428 + 68 * i} {80 + 68 * j} {428 + 68 * (i + 2)} {80 + 68 * j} 2;frames 2");
+        for (int i = 0; i < 7; i++) for (int j = 0; j < 4; j++) drags.Add($"drag {428 + 68 * i} {80 + 68 * j} {428 + 68 * i} {80 + 68 * (j + 2)} 2;frames 2");
+        return string.Join(";", drags);
+    }
+
+    [Fact]
+    public void AWonWorldBattleAddsTheServersTrophiesSpendsALifeAndShowsTheNewRank()
+    {
+        LivesMailTests.NewPlayer("1532");
+        string data = LivesMailTests.NewPlayer("1531");
+        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
+        JArray saved = JArray.Parse(File.ReadAllText(file));
+        foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
+        File.WriteAllText(file, saved.ToString());
+        string run = GameRun.Play(data, LivesMailTests.Map + ";" + SaveName + ";click " + Board + "Bottom/ButtonBattle;frames 200;" + Sweep()
+            + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1531");
+        string[] screens = run.Split("Main Camera");
+        Assert.Contains("LabelTrophies \"+15\"", screens[1]);
+        Assert.Contains("LabelRank \"Rank: Arena Rookie\"", screens[1]);
+        Assert.Contains("PanelRankUp", screens[2]);
+        JObject me = ServerPlayer("1531");
+        Assert.Equal(15, (int)me["Trophies"]);
+        Assert.Equal(1, (int)me["Wins"]);
+        JToken local = JArray.Parse(File.ReadAllText(file))[0];
+        Assert.Equal(15, (int)local["Trophies"]);
+        Assert.Equal(14, (int)local["Lives"]);
+    }
+
     [Fact]
     public void TheRankIsTheHighestTitleReachedAndARankUpIsAWinThatCrossesAThreshold()
     {
