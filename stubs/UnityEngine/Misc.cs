@@ -43,17 +43,21 @@ namespace UnityEngine
     {
         public string name;
         public float speed = 1f;
+        public float length;
     }
 
-    // Clips are not played: the component keeps which of its states is playing.
+    // Clips are not played: the component keeps which of its states is playing; a clip of zero length ends as it starts.
+    // On a placeholder object it holds one blank clip of zero length (what the prefab's clips would be).
     public partial class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> states = new List<AnimationState>();
+        List<AnimationState> states;
+        List<AnimationState> States => states ??= gameObject != null && gameObject.isPlaceholder
+            ? new List<AnimationState> { new AnimationState { name = gameObject.name } } : new List<AnimationState>();
         string playing;
-        public AnimationState this[string name] => states.Find(s => s.name == name);
-        public bool IsPlaying(string name) => playing != null && playing == name;
+        public AnimationState this[string name] => States.Find(s => s.name == name);
+        public bool IsPlaying(string name) => playing != null && playing == name && this[name].length > 0;
         public bool Play(string name) { if (this[name] == null) return false; playing = name; return true; }
-        public IEnumerator GetEnumerator() => states.GetEnumerator();
+        public IEnumerator GetEnumerator() => States.GetEnumerator();
     }
 
     // State machines are not run: the animator keeps the triggers set on it.

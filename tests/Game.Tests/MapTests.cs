@@ -106,17 +106,22 @@ public class MapTests
     }
 
     [Fact]
-    public void ATurnedInQuestReplaysItsEndingCutSceneWhoseBantersRunOnNextAndEndBackOnTheMap()
+    public void ATurnedInQuestReplaysItsEndingCutSceneWhoseBantersRunOnNextAndEndBackOnTheMapWhereTheNextQuestOpensWithItsIntro()
     {
         const string Next = "click UIRoot/CSRoot/Bottom/ButtonNext;frames 10;";
-        string[] s = Screens(GameRun.Play(Player(Quests(2, 3)), ToMap + Node(2) + "screen;click " + Quest + "CutOne/ButtonReplay0;frames 60;screen;"
-            + Next + Next + "screen;" + Next + Next + "frames 60;screen"));
+        string run = GameRun.Play(Player(Quests(2, 3)), ToMap + Node(2) + "screen;click " + Quest + "CutOne/ButtonReplay0;frames 60;screen;"
+            + Next + Next + "screen;" + Next + Next + "frames 60;screen;click UIRoot/PanelQuest/Top/ButtonClose;frames 10;" + Node(4) + "screen");
+        string[] s = Screens(run);
         Assert.Contains("ButtonReplay0 \"Replay Ending\"", s[1]);
         Assert.Contains("BottomBar\n        Label \"<color=#FFCC00FF>Captain Mira</color>The wolves are gone. Thank you, hero!\"", s[2]);
         Assert.Contains("CS0\n        BG_Forest_A(Clone)", s[2]);
+        Assert.Contains("CSRoot\n    CS\n      Particles\n        Leaves\n", s[2]); // the particle event found its system
         Assert.Contains("Label \"<color=#66CCFFFF>Hero</color>Then the vale's shop will open its doors to me.\"", s[3]);
+        Assert.Contains("\naudio_go_SFX_0\n", s[3]); // the sound event played its clip
         Assert.DoesNotContain("CSRoot", s[4]);
         Assert.Contains("LabelTitle \"Wolves at the Gate\"", s[4]);
+        Assert.Contains("Label \"<color=#336600FF>Elder Rowan</color>Beware: the old ruins wake at your step.\"", s[5]); // quest 4's intro
+        Assert.DoesNotContain("Exception", run.Substring(run.IndexOf("--- stderr ---"))); // camshake, pause, play, playOnce, playTo threw nothing
     }
 
     [Fact]
