@@ -1415,6 +1415,9 @@ public class FrameGameBoard : Frame
 				}
 			}
 		}
+		// The freeze lands after the turn's scan: clusters and the no-move check are redone.
+		UpdateClustersAndNeighbors();
+		Scan();
 	}
 	
 	//Unfreezes cells
@@ -1434,6 +1437,7 @@ public class FrameGameBoard : Frame
 				}
 			}
 		}
+		UpdateClustersAndNeighbors();
 	}
 
 	//Frozen gems

@@ -78,6 +78,36 @@ public class PvpTests
     }
 
     [Fact]
+    public void AFriendsPictureOnTheMapOpensAFriendBattleWithNoXpOrQuestProgress()
+    {
+        string friend = LivesMailTests.NewPlayer("1542");
+        string file = Path.Combine(friend, "DB", "DBEntities.PlayerData. DBEntities.sqo");
+        JArray saved = JArray.Parse(File.ReadAllText(file));
+        saved[0]["NodeID"] = 2; // the friend reached the second required quest, synced at the next sign-in
+        File.WriteAllText(file, saved.ToString());
+        GameRun.Play(friend, LivesMailTests.Map, "1542");
+        string data = LivesMailTests.NewPlayer("1541", Friends("1542"));
+        file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
+        saved = JArray.Parse(File.ReadAllText(file));
+        foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
+        File.WriteAllText(file, saved.ToString());
+        string run = GameRun.Play(data, LivesMailTests.Map + ";click scene/Map_wrapper/profileFriend(Clone);frames 30;screen;click UIRoot/PanelPVP/Center/Quest/ButtonBattle;frames 200;"
+            + Sweep() + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1541");
+        string[] screens = run.Split("Main Camera");
+        Assert.Contains("LabelNPCName \"Player 1542\"", screens[1]);
+        Assert.Contains("Label \"Player 1542 (Lvl 1)\"", screens[2]);
+        int gold = int.Parse(System.Text.RegularExpressions.Regex.Match(screens[2], "GoldXP\\s+LabelGold \"(\\d+)\"").Groups[1].Value);
+        Assert.InRange(gold, 16, 24); // friend fights pay the lower level's gold (20 at level 1) times 0.8 to 1.2
+        Assert.Contains("LabelXP \"\"", screens[2]);
+        Assert.Contains("LabelObjective \"\"", screens[2]);
+        Assert.Contains("Map_wrapper", screens[3]);
+        JToken local = JArray.Parse(File.ReadAllText(file))[0];
+        Assert.Equal(gold, (int)local["Gold"]);
+        Assert.Equal(0, (int)local["XP"]);
+        Assert.All((byte[])local["Quests"], q => Assert.Equal(0, q));
+    }
+
+    [Fact]
     public void TheRankIsTheHighestTitleReachedAndARankUpIsAWinThatCrossesAThreshold()
     {
         Assert.Equal("Untested", PVPRanks.currentRank(0).label);

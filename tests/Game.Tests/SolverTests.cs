@@ -67,6 +67,22 @@ public class SolverTests
         Assert.NotNull(r.npcActPlayer);
         Assert.Equal(400 - r.npcActPlayer.damage, player.statsCurrent.hp);
         Assert.InRange(r.npcActPlayer.damage, 1, 50 * 1.2f * 1.2f * 1.5f); // weapon 50 x tuning x 20% x crit
+
+        // A freeze landing after the turn's scan that leaves no move (only the bottom row of magic matched) deals new gems.
+        GemTypes W = GemTypes.Weapon, M = GemTypes.Magic, P = GemTypes.Pet, O = GemTypes.Potion;
+        GemTypes[] Row(int shift) => Enumerable.Range(shift, 7).Select(i => new[] { W, P, O }[i % 3]).ToArray();
+        Session.GetInstance().currentBattle = new Battle { gemSpecials = new List<NodeGemRule>(), gemCommons = new[] { W, M, P, O }.Select(t => new NodeGemCommon { id = t, weight = 1 }).ToList(),
+            gemMap = new[] { Row(0), Row(1), Row(2), Row(0), Row(1), Enumerable.Repeat(M, 7).ToArray() } };
+        Assets.GetInstance().ConstructorBlob();
+        FrameGameBoard board = new FrameGameBoard();
+        board.SetParameters(7, 6);
+        board.Init("Gameboard", null, new GameObject("Gameboard_wrapper"));
+        board.FreezeCellsByType(M);
+        Engine.WaitForWeb = false;
+        for (int i = 0; i < 30; i++) { Engine.Frame(); board.Update(); }
+        Engine.WaitForWeb = true;
+        Cell[,] cells = (Cell[,])typeof(FrameGameBoard).GetField("cells", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(board);
+        Assert.Contains(cells.Cast<Cell>(), c => !c.isFrozen && c.cluster != null && c.cluster.IsValid());
     }
 
     [Fact]
