@@ -11,8 +11,7 @@ using Xunit;
 public class BattleTests
 {
     /// <summary>A new guest: the content download, Play, the sign-in popup closed, the character made: the first battle, its tip closed.</summary>
-    const string NewGuest = GameRun.Download + ";click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup
-        + "ButtonClose;frames 30;click UIRoot/CharCreatePanel(Clone)/BottomPanel/btnOkay;frames 60;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 10";
+    const string NewGuest = GameRun.NewGuest + ";click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 10";
 
     /// <summary>Screen point of each cell's centre: the board as SceneGame and LayoutGame place it (7x6 cells, camera
     /// orthographicSize 4, cell size and bottom-left corner from ArrangeFrames), through the camera's mapping.</summary>
@@ -61,7 +60,6 @@ public class BattleTests
         return string.Join(";", Enumerable.Repeat(pass, passes));
     }
 
-    static string[] Screens(string run) => run.Split("\nMain Camera\n").Skip(1).ToArray();
     static int Count(string screen, string name) => Regex.Matches(screen, Regex.Escape(name)).Count;
     static int Label(string screen, string name) => int.Parse(Regex.Match(screen, name + " \"\\+?(\\d+)").Groups[1].Value);
     /// <summary>A later start to the map (Play, the sign-in popup closed, the map's tip closed), then a node's battle.</summary>
@@ -69,29 +67,17 @@ public class BattleTests
         + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5;click scene/Map_wrapper/1Story/" + node + ";frames 30;"
         + "click UIRoot/PanelQuest/Center/Quest/ButtonBattle;frames 60;screen;";
 
-    static readonly Lazy<string> Created = new Lazy<string>(() => { string d = GameRun.NewData(); GameRun.Play(d, NewGuest); return d; });
     /// <summary>A copy of a new player's data with the stored level, quests turned in (progress DropCount + 1 from quest 1 on) and stat points.</summary>
-    static string Player(int level, byte[] turnedIn, int stats)
+    static string Player(int level, byte[] turnedIn, int stats) => GameRun.Guest(p =>
     {
-        string data = GameRun.NewData();
-        foreach (string f in Directory.GetFiles(Created.Value, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(data, Path.GetRelativePath(Created.Value, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
-        JArray players = JArray.Parse(File.ReadAllText(file));
-        byte[] quests = (byte[])players[0]["Quests"];
+        byte[] quests = (byte[])p["Quests"];
         turnedIn.CopyTo(quests, 1);
-        players[0]["Quests"] = quests;
-        players[0]["Level"] = level;
-        foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet", "StatPotion", "StatHP" }) players[0][stat] = stats;
-        File.WriteAllText(file, players.ToString());
-        return data;
-    }
+        p["Quests"] = quests;
+        p["Level"] = level;
+        foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet", "StatPotion", "StatHP" }) p[stat] = stats;
+    });
 
-    static JObject Stored(string data) => (JObject)JArray.Parse(File.ReadAllText(Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo")))[0];
+    static JObject Stored(string data) => (JObject)JArray.Parse(File.ReadAllText(GameRun.StoreFile<DBEntities.PlayerData>(data)))[0];
 
     /// <summary>One new player's first battle: set up, the tutorial's three swords, then won; the victory's Continue, the
     /// quest-giver, the chest and the reward's Continue back to the map.</summary>
@@ -101,7 +87,7 @@ public class BattleTests
         string run = GameRun.Play(data, NewGuest + ";screen;" + Chain((0, 0), (1, 0), (2, 0)) + ";frames 80;screen;" + Sweeps(15, false)
             + ";frames 60;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;click UIRoot/PanelReward/Anchor/Quest/ButtonContinue;frames 30;"
             + "click UIRoot/PanelReward/Anchor/SpineChest;frames 60;screen;click UIRoot/PanelReward/Anchor/Details/ButtonContinue;frames 100;screen");
-        return (data, Screens(run));
+        return (data, GameRun.Screens(run));
     });
 
     [Fact]
@@ -158,7 +144,7 @@ public class BattleTests
     public void LosingTheDifficultQuestPaysAFewGoldSpendsALifeAndItsShopButtonOpensTheShop()
     {
         string data = Player(2, new byte[] { 2 }, 0); // the first quest turned in
-        string[] s = Screens(GameRun.Play(data, Battle("Quest_2") + Sweeps(30, true) + ";frames 60;screen;"
+        string[] s = GameRun.Screens(GameRun.Play(data, Battle("Quest_2") + Sweeps(30, true) + ";frames 60;screen;"
             + "click UIRoot/PanelDefeat/Center/ButtonShop;frames 100;screen"));
         Assert.Matches("Label \"(Grey Wolf|Wolf Whisperer) \\(Lvl 2\\)\"", s[0]); // the quest's two battles, by weight
         Assert.Contains("PanelDefeat\n    Center\n      GoldXP\n", s[1]);
@@ -174,7 +160,7 @@ public class BattleTests
     public void TheBossVictoryOffersAPhotoOfTheWinnerOverTheLoser()
     {
         string data = Player(4, new byte[] { 2, 3, 4, 3 }, 400); // the story's four quests turned in, a strong hero
-        string[] s = Screens(GameRun.Play(data, Battle("Boss_5") + Sweeps(15, false) + ";frames 60;screen;"
+        string[] s = GameRun.Screens(GameRun.Play(data, Battle("Boss_5") + Sweeps(15, false) + ";frames 60;screen;"
             + "click UIRoot/PanelVictory/Center/ButtonPhoto;frames 30;screen;click UIRoot/PanelPhotoOp1(Clone)/btnClose;frames 30;screen"));
         Assert.Contains("Label \"Ogre King (Lvl 4)\"", s[0]);
         Assert.Contains("LabelObjective \"Defeat the Ogre King - Complete!\"", s[1]);

@@ -21,15 +21,6 @@ public class LivesMailTests
         return data;
     }
 
-    static void SetLives(string data, int lives)
-    {
-        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
-        JArray players = JArray.Parse(File.ReadAllText(file));
-        players[0]["Lives"] = lives;
-        players[0]["LifeRegenTS"] = DateTime.UtcNow;
-        File.WriteAllText(file, players.ToString());
-    }
-
     static JObject Request(string id, string from, string to, string data)
     {
         return new JObject { ["id"] = id, ["from"] = new JObject { ["id"] = from, ["name"] = from == "1002" ? "Ada Friend" : "Ben Friend" },
@@ -42,7 +33,7 @@ public class LivesMailTests
     public void WithNoLivesTheMenuCountsDownAndTheEnergyWindowAsksFriendsAndTheUnpaidRefillAddsNone()
     {
         string data = NewPlayer("1401");
-        SetLives(data, 0);
+        GameRun.EditPlayer(data, p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; });
         string run = GameRun.Play(data, Map + ";click UIRoot/PanelGameMenu/ButtonEnergy;frames 30;screen;click UIRoot/PanelEnergy/Anchor/ButtonAsk;frames 10;"
             + "click UIRoot/PanelEnergy/Anchor/ButtonBuy;frames 30;click UIRoot/PanelStore/Anchor/ButtonBuy;frames 30;screen", "1401");
         Assert.Matches("ButtonEnergy\\s+Count\\s+Label \"0\"\\s+Regen\\s+Label \"\\d\\d:\\d\\d\"", run);
@@ -64,7 +55,7 @@ public class LivesMailTests
                 Request("13", "1002", "1402", "{\"type\":\"2\", nodeid:\"3 \"}"), Request("14", "1003", "1402", "{\"type\":\"3\", nodeid:\"4\"}")),
         };
         string data = NewPlayer("1402", facebook);
-        SetLives(data, 5);
+        GameRun.EditPlayer(data, p => { p["Lives"] = 5; p["LifeRegenTS"] = DateTime.UtcNow; });
         string run = GameRun.Play(data, Map + ";click UIRoot/PanelMapMenu/ButtonMail;frames 30;screen;click UIRoot/PanelMailbox/Anchor/ButtonSelectAll;"
             + "click UIRoot/PanelMailbox/Anchor/ButtonAccept;frames 30;screen", "1402");
         Assert.Contains("ButtonMail\n      Count\n        Label \"4\"", run);
@@ -77,23 +68,10 @@ public class LivesMailTests
         Assert.Equal("1003", (string)me["Data"]["NodeTickets"].Single(t => (int)t["NodeID"] == 4)["strTickets"].Single());
     }
     /// <summary>The game's DataManager rules over one player record, with no stores behind it.</summary>
-    class Lives : DataManager
+    class Lives : RecordDataManager
     {
         public Lives(int lives, double secondsAgo)
-        {
-            playerData = new PlayerData { Lives = lives, LifeRegenTS = GameTime.CurrentTime.AddSeconds(-secondsAgo) };
-        }
-        protected override void OnPlayerDataLoaded(List<PlayerData> p) { }
-        protected override void OnGameDataLoaded(string b, List<Item> i, List<NPCData> n, List<Shop> s) { }
-        public override Item GetItem(int id) => null;
-        public override NPCData GetNPCData(int id) => null;
-        public override List<Item> GetAllItems() => null;
-        public override List<Item> GetStoryItems(int id) => null;
-        public override Shop GetShop(int id) => null;
-        public override List<Shop> GetAllShops() => null;
-        public override PlayerData GetPlayerData(int id) => null;
-        public override NodeScores GetNodeScores(int id) => null;
-        protected override void AddLifeDB(DBRequestCallback callback) { }
+            : base(new PlayerData { Lives = lives, LifeRegenTS = GameTime.CurrentTime.AddSeconds(-secondsAgo) }) { }
     }
 
     [Fact]

@@ -15,10 +15,6 @@ public class LoginTests
     const string SignIn = "frames 10;click " + GameRun.Buttons + "ButtonLoginFB;frames 60";
     const string CloseTip = "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5";
 
-    static T Stored<T>(string data) => JsonConvert.DeserializeObject<List<T>>(File.ReadAllText(Path.Combine(data, "DB", "DBEntities." + typeof(T).Name + ". DBEntities.sqo"))).Single();
-    /// <summary>What each "screen" printed, from UIRoot on.</summary>
-    static string[] Screens(string run) => run.Split("\nUIRoot\n").Skip(1).ToArray();
-    static JToken OnServer(string fbid) => JObject.Parse(File.ReadAllText(GameRun.ServerData))["Players"].Single(p => (string)p["FBID"] == fbid);
 
     [Fact]
     public void AGuestIsOfferedTheSignInOnceCreatesACharacterAndWithOneGoesToTheMap()
@@ -39,16 +35,16 @@ public class LoginTests
         string a = GameRun.NewData(), b = GameRun.NewData();
         GameRun.Play(a, GameRun.Download + ";" + Play + ";" + Create, "9002");
         GameRun.Play(a, SignIn, "9002");
-        JToken server = OnServer("9002");
+        JToken server = GameRun.OnServer("9002");
         Assert.Equal(322, (int)server["Data"]["Weapon"]);
-        Assert.Equal((int)server["UserID"], Stored<PlayerData>(a).ID);
+        Assert.Equal((int)server["UserID"], GameRun.Stored<PlayerData>(a).ID);
 
         GameRun.Play(b, GameRun.Download + ";" + Play + ";click UIRoot/CharCreatePanel(Clone)/MainPanel/btnWpnR;frames 10;" + Create, "9002");
         string options = "UIRoot/PanelOption/Anchor/PanelClip/OptionsContents/Grid/02Option_Logout";
         string run = GameRun.Play(b, SignIn + ";click " + GameRun.Buttons + "ButtonOption;frames 30;click " + options + ";frames 30;click UIRoot/PanelOptionFB/Anchor/ButtonAction;frames 10;click UIRoot/PanelOptionFB/Anchor/ButtonClose;frames 30;screen", "9002");
-        server = OnServer("9002");
-        PlayerData merged = Stored<PlayerData>(b);
-        User user = Stored<User>(b);
+        server = GameRun.OnServer("9002");
+        PlayerData merged = GameRun.Stored<PlayerData>(b);
+        User user = GameRun.Stored<User>(b);
         Assert.Equal(((int)server["UserID"], (string)server["Token"], "9002"), (user.ID, user.Token, user.facebookID));
         Assert.Equal((user.ID, 15), (merged.ID, merged.Lives));
         Assert.True(merged.HasItem(322) && merged.HasItem(323));
@@ -61,11 +57,11 @@ public class LoginTests
     public void TheBackKeyGoesFromGameToMapFromMapToLoginAndOnLoginAsksToQuit()
     {
         string data = GameRun.NewData();
-        string[] game = Screens(GameRun.Play(data, GameRun.Download + ";" + Play + ";" + Create + ";screen;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 5;key Escape;frames 100;screen"));
+        string[] game = GameRun.Screens(GameRun.Play(data, GameRun.Download + ";" + Play + ";" + Create + ";screen;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 5;key Escape;frames 100;screen"), "UIRoot");
         Assert.Contains("Gameboard_wrapper", game[0]);
         Assert.Contains("Map_wrapper", game[1]);
 
-        string[] back = Screens(GameRun.Play(data, "frames 10;" + Play + ";frames 100;" + CloseTip + ";screen;key Escape;frames 60;screen;key Escape;frames 5;screen;click UIRoot/PanelConfirmation/Anchor/ButtonContinue;frames 5;screen"));
+        string[] back = GameRun.Screens(GameRun.Play(data, "frames 10;" + Play + ";frames 100;" + CloseTip + ";screen;key Escape;frames 60;screen;key Escape;frames 5;screen;click UIRoot/PanelConfirmation/Anchor/ButtonContinue;frames 5;screen"), "UIRoot");
         Assert.Contains("Map_wrapper", back[0]);
         Assert.Contains("PanelLoginButtons", back[1]);
         Assert.DoesNotContain("Map_wrapper", back[1]);
@@ -85,11 +81,11 @@ public class LoginTests
         string run;
         try { run = GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonLoginFB;frames 3;screen;frames 60;screen", "9004"); }
         finally { GameRun.ServerUrl = url; }
-        string[] screens = Screens(run);
+        string[] screens = GameRun.Screens(run, "UIRoot");
         Assert.Contains("PanelSync", screens[0]);
         Assert.Contains("\"Retrieving remote player data...\"", screens[0]);
         Assert.DoesNotContain("PanelSync", screens[1]);
         Assert.DoesNotContain("Retrieving", screens[1]);
-        Assert.Equal((0, ""), (Stored<User>(data).ID, Stored<User>(data).facebookID));
+        Assert.Equal((0, ""), (GameRun.Stored<User>(data).ID, GameRun.Stored<User>(data).facebookID));
     }
 }

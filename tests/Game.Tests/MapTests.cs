@@ -14,38 +14,17 @@ public class MapTests
         + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 5;";
     static string Node(int id) => "click scene/Map_wrapper/1Story/Quest_" + id + ";frames 30;";
 
-    /// <summary>A new guest: the content download, Play, the sign-in popup closed, the character made (the first battle starts), then these lines.</summary>
-    static string NewGuest(string data, string lines) => GameRun.Play(data, GameRun.Download + ";click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click "
-        + GameRun.Popup + "ButtonClose;frames 30;click UIRoot/CharCreatePanel(Clone)/BottomPanel/btnOkay;frames 60" + lines);
-
-    static readonly Lazy<string> Created = new Lazy<string>(() => { string d = GameRun.NewData(); NewGuest(d, ""); return d; });
-
-    /// <summary>A copy of one new guest's data folder, its stored player changed by edit.</summary>
-    static string Player(Action<JObject> edit = null)
-    {
-        string data = GameRun.NewData();
-        foreach (string f in Directory.GetFiles(Created.Value, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(data, Path.GetRelativePath(Created.Value, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        string file = Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
-        JArray players = JArray.Parse(File.ReadAllText(file));
-        edit?.Invoke((JObject)players[0]);
-        File.WriteAllText(file, players.ToString());
-        return data;
-    }
+    static string NewGuest(string data, string lines) => GameRun.Play(data, GameRun.NewGuest + lines);
+    static string Player(Action<JObject> edit = null) => GameRun.Guest(edit);
 
     /// <summary>Quest progress bytes from quest 1 on (quest 1 and 2 turned in: 2, 3).</summary>
     static Action<JObject> Quests(params byte[] progress) => p => { byte[] q = (byte[])p["Quests"]; progress.CopyTo(q, 1); p["Quests"] = q; };
 
-    static string[] Screens(string run) => run.Split("\nMain Camera\n").Skip(1).ToArray();
 
     [Fact]
     public void TheFirstBattleShowsItsTipAndItsTutorialStepsAdvanceWithTheGemPicks()
     {
-        string[] s = Screens(NewGuest(GameRun.NewData(), ";screen;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 5;drag 400 80 860 80 28;frames 150;screen"));
+        string[] s = GameRun.Screens(NewGuest(GameRun.NewData(), ";screen;click UIRoot/PanelHelperBattle/Anchor/ButtonClose;frames 5;drag 400 80 860 80 28;frames 150;screen"));
         Assert.Contains("LabelText \"<color=#FFCC00FF>Tip: </color>Drag across three or more matching gems to attack.\"", s[0]);
         Assert.Contains("UITutorialText(Clone) \"Drag across the three swords to attack!\"", s[0]);
         Assert.Contains("UITutorialText(Clone) \"Any chain of three or more matching gems works. Defeat the slime!\"", s[1]);
@@ -54,7 +33,7 @@ public class MapTests
     [Fact]
     public void TheMapShowsTheStoriesNodesHeroAndFirstVisitTipWithAQuestInProgressOnItsNodeAndALevelLockOnTheBoss()
     {
-        string[] s = Screens(GameRun.Play(Player(Quests(1)), ToMap + "click scene/Map_wrapper/1Story/Boss_5;frames 30;screen"));
+        string[] s = GameRun.Screens(GameRun.Play(Player(Quests(1)), ToMap + "click scene/Map_wrapper/1Story/Boss_5;frames 30;screen"));
         string map = s[0];
         Assert.Contains("1Story\n      Quest_1\n        Slider\n      Quest_2\n      Quest_3\n      Shop_1\n      Quest_4\n      Boss_5\n    2Story\n    profile(Clone)", map);
         Assert.Contains("PanelMapBanner\n    Label \"Greenwood Vale\"", map);
@@ -66,16 +45,16 @@ public class MapTests
     [Fact]
     public void ANodeOpensItsQuestWhoseButtonBattlesTurnsInAtTheDropCountOrAsksForEnergyAndAShopNodeOpensTheShop()
     {
-        string[] s = Screens(GameRun.Play(Player(), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 60;screen"));
+        string[] s = GameRun.Screens(GameRun.Play(Player(), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 60;screen"));
         Assert.Contains("LabelObjective \"Defeat the slime <color=#6BC341FF>0/1</color>\"", s[1]);
         Assert.Contains("MonsterLabel(Clone)\n      Label \"Green Slime (Lvl 1)\"", s[2]);
 
-        string[] turnIn = Screens(GameRun.Play(Player(Quests(1)), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 30;screen"));
+        string[] turnIn = GameRun.Screens(GameRun.Play(Player(Quests(1)), ToMap + Node(1) + "screen;click " + Quest + "ButtonBattle;frames 30;screen"));
         Assert.Contains("ButtonBattle\n          Label \"TURN IN!\"", turnIn[1]);
         Assert.Contains("PanelReward\n", turnIn[2]);
         Assert.DoesNotContain("Gameboard_wrapper", turnIn[2]);
 
-        string[] tired = Screens(GameRun.Play(Player(p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; }),
+        string[] tired = GameRun.Screens(GameRun.Play(Player(p => { p["Lives"] = 0; p["LifeRegenTS"] = DateTime.UtcNow; }),
             ToMap + Node(1) + "click " + Quest + "ButtonBattle;frames 30;screen;click UIRoot/PanelEnergy/Anchor/ButtonClose;frames 5;"
             + "click scene/Map_wrapper/1Story/Shop_1;frames 30;screen"));
         Assert.Contains("PanelEnergy\n", tired[1]);
@@ -87,7 +66,7 @@ public class MapTests
     public void ALockedNodeSavesItsTicketAsksFriendsForKeysAndOpensWithThreeKeysOrAKeyUpgrade()
     {
         string data = Player(Quests(2, 3));
-        string locked = Screens(GameRun.Play(data, ToMap + Node(3) + "screen;click " + Quest + "ButtonFriends;frames 60"))[1];
+        string locked = GameRun.Screens(GameRun.Play(data, ToMap + Node(3) + "screen;click " + Quest + "ButtonFriends;frames 60"))[1];
         Assert.Contains("Until the Next Key\"", locked);
         Assert.Equal(3, (int)JArray.Parse(File.ReadAllText(Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo")))[0]["NodeTickets"].Single()["NodeID"]);
         JArray asked = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "facebook.json")))["requests"];
@@ -95,12 +74,12 @@ public class MapTests
         Assert.All(asked, r => Assert.Equal("{\"type\":\"2\", nodeid:\"3 \"}", (string)r["data"]));
 
         // One friend's ticket and two whole 8-hour windows since the node's last battle make 3 keys.
-        string keys = Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["NodeTickets"] = new JArray(new JObject { ["NodeID"] = 3,
+        string keys = GameRun.Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["NodeTickets"] = new JArray(new JObject { ["NodeID"] = 3,
             ["Tickets"] = new JArray(), ["strTickets"] = new JArray("1002"), ["lastBattleCompleted"] = DateTime.UtcNow.AddHours(-17) }); }), ToMap + Node(3) + "screen"))[1];
         Assert.Contains("LabelTitle \"You have all 3 Keys!\"", keys);
         Assert.Contains("ButtonFounder", keys);
 
-        string skeletonKey = Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["Upgrades"] = new byte[] { 0, 0, 0x20, 0, 0, 0, 0, 0 }; }), ToMap + Node(3) + "screen"))[1];
+        string skeletonKey = GameRun.Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["Upgrades"] = new byte[] { 0, 0, 0x20, 0, 0, 0, 0, 0 }; }), ToMap + Node(3) + "screen"))[1];
         Assert.Contains("LabelTitle \"You have all 3 Keys!\"", skeletonKey);
         Assert.DoesNotContain("ButtonFounder", skeletonKey);
     }
@@ -111,7 +90,7 @@ public class MapTests
         const string Next = "click UIRoot/CSRoot/Bottom/ButtonNext;frames 10;";
         string run = GameRun.Play(Player(Quests(2, 3)), ToMap + Node(2) + "screen;click " + Quest + "CutOne/ButtonReplay0;frames 60;screen;"
             + Next + Next + "screen;" + Next + Next + "frames 60;screen;click UIRoot/PanelQuest/Top/ButtonClose;frames 10;" + Node(4) + "screen");
-        string[] s = Screens(run);
+        string[] s = GameRun.Screens(run);
         Assert.Contains("ButtonReplay0 \"Replay Ending\"", s[1]);
         Assert.Contains("BottomBar\n        Label \"<color=#FFCC00FF>Captain Mira</color>The wolves are gone. Thank you, hero!\"", s[2]);
         Assert.Contains("CS0\n        BG_Forest_A(Clone)", s[2]);
@@ -134,20 +113,9 @@ public class MapTests
     }
 
     /// <summary>The game's DataManager over one player's quest progress, with no stores behind it.</summary>
-    class Progress : DataManager
+    class Progress : RecordDataManager
     {
-        public Progress(params byte[] quests) { playerData = new PlayerData { Quests = quests }; }
-        protected override void OnPlayerDataLoaded(List<PlayerData> p) { }
-        protected override void OnGameDataLoaded(string b, List<Item> i, List<NPCData> n, List<Shop> s) { }
-        public override Item GetItem(int id) => null;
-        public override NPCData GetNPCData(int id) => null;
-        public override List<Item> GetAllItems() => null;
-        public override List<Item> GetStoryItems(int id) => null;
-        public override Shop GetShop(int id) => null;
-        public override List<Shop> GetAllShops() => null;
-        public override PlayerData GetPlayerData(int id) => null;
-        public override NodeScores GetNodeScores(int id) => null;
-        protected override void AddLifeDB(DBRequestCallback callback) { }
+        public Progress(params byte[] quests) : base(new PlayerData { Quests = quests }) { }
     }
 
     [Fact]

@@ -35,8 +35,8 @@ public class OptionsTests
     [Fact]
     public void GameMenuPopupStoresSoundAndMusicOffAndLowQualityAndGoesBack()
     {
-        string data = ShopTests.NewPlayer();
-        string run = GameRun.Play(data, ShopTests.ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Popup + "ButtonSound;click " + Popup + "ButtonMusic;click " + Popup + "ButtonQuality;frames 5;screen;click " + Popup + "ButtonBack;frames 60;screen");
+        string data = GameRun.Guest();
+        string run = GameRun.Play(data, GameRun.ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Popup + "ButtonSound;click " + Popup + "ButtonMusic;click " + Popup + "ButtonQuality;frames 5;screen;click " + Popup + "ButtonBack;frames 60;screen");
         Assert.Contains("ButtonPlayLocal", run.Substring(run.LastIndexOf("UIRoot")));
         string popup = run.Substring(run.LastIndexOf("PanelGameMenuPopup"));
         Assert.Contains("ButtonSound\n        SpriteCancel\n      ButtonMusic\n        SpriteCancel", popup);
@@ -49,7 +49,7 @@ public class OptionsTests
     [Fact]
     public void SupportSendsTheEncipheredReportAndShowsTheTicketId()
     {
-        string data = ShopTests.NewPlayer();
+        string data = GameRun.Guest();
         string run = GameRun.Play(data, "frames 10;" + Options + "click " + Row + "04Option_SendSupportInfo;frames 30;screen");
         JToken ticket = JObject.Parse(File.ReadAllText(GameRun.ServerData))["Tickets"].Last();
         Assert.Contains("LabelTitle \"Support ID:\"", run);

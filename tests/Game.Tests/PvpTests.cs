@@ -14,14 +14,12 @@ public class PvpTests
         return new JObject { ["friends"] = new JArray(ids.Select(id => new JObject { ["id"] = id, ["name"] = "Player " + id })), ["requests"] = new JArray() };
     }
 
-    static JObject ServerPlayer(string fbid) => (JObject)JObject.Parse(File.ReadAllText(GameRun.ServerData))["Players"].First(p => (string)p["FBID"] == fbid);
-
     [Fact]
     public void AGuestSignsInForPvpPicksANameAndSeesTheWorldAndFriendsBoardsInsultsAndTitles()
     {
         string rival = LivesMailTests.NewPlayer("1512");
         GameRun.Play(rival, LivesMailTests.Map + ";" + SaveName, "1512");
-        JObject named = ServerPlayer("1512");
+        JObject named = GameRun.OnServer("1512");
         string rivalName = PVPNames.GetName((int)named["Name1"], (int)named["Name2"], (int)named["Name3"]);
 
         string data = LivesMailTests.NewPlayer("1511", Friends("1512"));
@@ -42,7 +40,7 @@ public class PvpTests
         Assert.Contains("LabelName \"" + rivalName + " says...\"", screens[5]);
         Assert.Contains("2. Arena Rookie\\n", screens[6]);
         Assert.Contains("LabelTotalTrophies \"Total Trophies: 0\"", screens[6]);
-        JObject me = ServerPlayer("1511");
+        JObject me = GameRun.OnServer("1511");
         Assert.Equal(new[] { 1, 0, PVPNames.NameList3.Count - 1 }, new[] { (int)me["Name1"], (int)me["Name2"], (int)me["Name3"] });
     }
     /// <summary>Drags across every three gems in a row or column of the 7x6 board (a no-match drag does nothing).</summary>
@@ -69,7 +67,7 @@ public class PvpTests
         Assert.Contains("LabelTrophies \"+15\"", screens[1]);
         Assert.Contains("LabelRank \"Rank: Arena Rookie\"", screens[1]);
         Assert.Contains("PanelRankUp", screens[2]);
-        JObject me = ServerPlayer("1531");
+        JObject me = GameRun.OnServer("1531");
         Assert.Equal(15, (int)me["Trophies"]);
         Assert.Equal(1, (int)me["Wins"]);
         JToken local = JArray.Parse(File.ReadAllText(file))[0];

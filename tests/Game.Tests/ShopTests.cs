@@ -15,46 +15,34 @@ public class ShopTests
     const string Shop = "UIRoot/PanelShop/PanelClip/PanelClipContents/Grid/";
     const string Menu = "UIRoot/PanelGameMenuPopup/OptionPopup/";
     const string Link = "UIRoot/PanelAQWLink/Anchor/Unlinked/";
-    public const string ToMap = "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup + "ButtonClose;frames 150;click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 20";
-
-    /// <summary>A new guest with a character (the content download, Play, creation, the first battle left): the data folder.</summary>
-    public static string NewPlayer()
-    {
-        string data = GameRun.NewData();
-        GameRun.Play(data, GameRun.Download + ";click " + GameRun.Buttons + "ButtonPlayLocal;frames 30;click " + GameRun.Popup + "ButtonClose;frames 30;click UIRoot/CharCreatePanel(Clone)/BottomPanel/btnOkay;frames 60");
-        return data;
-    }
-
-    static string PlayerFile(string data) => Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo");
-    static PlayerData Stored(string data) => JsonConvert.DeserializeObject<List<PlayerData>>(File.ReadAllText(PlayerFile(data))).Single();
+    static PlayerData Stored(string data) => GameRun.Stored<PlayerData>(data);
 
     [Fact]
     public void ShopSaysNotEnoughGoldThenBuysWithGoldAndEquipsWhatIsOwned()
     {
-        string data = NewPlayer();
-        string open = ToMap + ";click UIRoot/PanelGameMenu/ButtonShop;frames 30;screen;click " + Shop + "Item_0;frames 30;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 1;screen";
+        string data = GameRun.Guest();
+        string open = GameRun.ToMap + ";click UIRoot/PanelGameMenu/ButtonShop;frames 30;screen;click " + Shop + "Item_0;frames 30;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 1;screen";
         string poor = GameRun.Play(data, open);
         Assert.Contains("Greenwood Vale Items\\n0/6", poor);
         Assert.Contains("Label \"Not Enough Gold!\"", poor);
         Assert.Contains("PanelGold", poor);
 
-        List<PlayerData> saved = JsonConvert.DeserializeObject<List<PlayerData>>(File.ReadAllText(PlayerFile(data)));
-        saved[0].Gold = 1000;
-        File.WriteAllText(PlayerFile(data), JsonConvert.SerializeObject(saved));
+        int armor = Stored(data).Armor;
+        GameRun.EditPlayer(data, r => r["Gold"] = 1000);
         string rich = GameRun.Play(data, open + ";frames 30;screen;click UIRoot/PanelItemPurchase/Anchor/GlowPanel/Quad;frames 30;screen;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 10;screen");
         Assert.Contains("LabelItemName \"Ranger Mail\"", rich);
         Assert.Contains("Label \"EQUIP\"", rich);
         Assert.Contains("LabelCost \"Equipped\"", rich.Substring(rich.LastIndexOf("PanelPreview")));
         PlayerData p = Stored(data);
         Assert.Equal(850, p.Gold);
-        Assert.True(p.HasItem(p.Armor) && p.Armor != saved[0].Armor);
+        Assert.True(p.HasItem(p.Armor) && p.Armor != armor);
     }
 
     [Fact]
     public void StorePurchasesEndUnpaidAndGrantNothing()
     {
-        string data = NewPlayer();
-        string run = GameRun.Play(data, ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Menu + "ButtonBuyGold;frames 30;screen;click UIRoot/PanelGold/Anchor/Panel/Package2/ButtonBuy;frames 10;screen;click UIRoot/PanelHelper/Anchor/goText/ButtonClose;frames 10;click UIRoot/PanelGold/Top/ButtonClose;frames 10"
+        string data = GameRun.Guest();
+        string run = GameRun.Play(data, GameRun.ToMap + ";click UIRoot/PanelGameMenu/ButtonOption;frames 30;click " + Menu + "ButtonBuyGold;frames 30;screen;click UIRoot/PanelGold/Anchor/Panel/Package2/ButtonBuy;frames 10;screen;click UIRoot/PanelHelper/Anchor/goText/ButtonClose;frames 10;click UIRoot/PanelGold/Top/ButtonClose;frames 10"
             + ";click UIRoot/PanelGameMenu/ButtonEnergy;frames 30;click UIRoot/PanelEnergy/Anchor/ButtonFounder;frames 30;click UIRoot/PanelStore/Anchor/ButtonBuy;frames 10;screen");
         Assert.Contains("LabelGold \"75,000\"", run);
         Assert.Contains("Transaction could not be completed.\"", run);
@@ -95,7 +83,7 @@ public class ShopTests
     [Fact]
     public void APaidStoreDeliversByUpgradeIdSavesReceiptsAndTheServerRefusesTheLink()
     {
-        string data = NewPlayer(), before = Environment.GetEnvironmentVariable("GAME_DATA");
+        string data = GameRun.Guest(), before = Environment.GetEnvironmentVariable("GAME_DATA");
         try { OnOwnThread(() => PaidStore(data)); }
         finally { Environment.SetEnvironmentVariable("GAME_DATA", before); }
     }
@@ -105,9 +93,10 @@ public class ShopTests
         Environment.SetEnvironmentVariable("GAME_DATA", data);
         Environment.SetEnvironmentVariable("GAME_SERVER", GameRun.ServerUrl);
         Engine.Reset();
+        GameRun.NewSingletons();
         Host.RegisterScenes();
         Application.LoadLevel("Loader");
-        Run(ToMap);
+        Run(GameRun.ToMap);
         PlayerData p = DataManager.GetInstance().PlayerData;
         Store.Pays = true;
         try

@@ -71,6 +71,7 @@ public class SolverTests
         // A freeze landing after the turn's scan that leaves no move (only the bottom row of magic matched) deals new gems.
         GemTypes W = GemTypes.Weapon, M = GemTypes.Magic, P = GemTypes.Pet, O = GemTypes.Potion;
         GemTypes[] Row(int shift) => Enumerable.Range(shift, 7).Select(i => new[] { W, P, O }[i % 3]).ToArray();
+        GameRun.NewSingletons();
         Session.GetInstance().currentBattle = new Battle { gemSpecials = new List<NodeGemRule>(), gemCommons = new[] { W, M, P, O }.Select(t => new NodeGemCommon { id = t, weight = 1 }).ToList(),
             gemMap = new[] { Row(0), Row(1), Row(2), Row(0), Row(1), Enumerable.Repeat(M, 7).ToArray() } };
         Assets.GetInstance().ConstructorBlob();
