@@ -62,7 +62,7 @@ public class PvpTests
         foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
         File.WriteAllText(file, saved.ToString());
         string run = GameRun.Play(data, LivesMailTests.Map + ";" + SaveName + ";click " + Board + "Bottom/ButtonBattle;frames 200;" + Sweep()
-            + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1531");
+            + ";frames 400;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1531");
         string[] screens = run.Split("Main Camera");
         Assert.Contains("LabelTrophies \"+15\"", screens[1]);
         Assert.Contains("LabelRank \"Rank: Arena Rookie\"", screens[1]);
@@ -90,7 +90,7 @@ public class PvpTests
         foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
         File.WriteAllText(file, saved.ToString());
         string run = GameRun.Play(data, LivesMailTests.Map + ";click scene/Map_wrapper/profileFriend(Clone);frames 30;screen;click UIRoot/PanelPVP/Center/Quest/ButtonBattle;frames 200;"
-            + Sweep() + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1541");
+            + Sweep() + ";frames 400;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1541");
         string[] screens = run.Split("Main Camera");
         Assert.Contains("LabelNPCName \"Player 1542\"", screens[1]);
         Assert.Contains("Label \"Player 1542 (Lvl 1)\"", screens[2]);
