@@ -38,7 +38,7 @@ public class BattleTests
 
     /// <summary>Every three-gem bend (and, unless bentOnly, every straight run to the board's edge) tried in turn, then
     /// frames for the turn to play: a chain of unlike gems is refused, so each pass takes the matching ones.</summary>
-    static string Sweeps(int passes, bool bentOnly)
+    internal static string Sweeps(int passes, bool bentOnly)
     {
         var lines = new List<string>();
         if (!bentOnly)

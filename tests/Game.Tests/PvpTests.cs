@@ -43,14 +43,6 @@ public class PvpTests
         JObject me = GameRun.OnServer("1511");
         Assert.Equal(new[] { 1, 0, PVPNames.NameList3.Count - 1 }, new[] { (int)me["Name1"], (int)me["Name2"], (int)me["Name3"] });
     }
-    /// <summary>Drags across every three gems in a row or column of the 7x6 board (a no-match drag does nothing).</summary>
-    static string Sweep()
-    {
-        var drags = new System.Collections.Generic.List<string>();
-        for (int j = 0; j < 6; j++) for (int i = 0; i < 5; i++) drags.Add($"drag {428 + 68 * i} {80 + 68 * j} {428 + 68 * (i + 2)} {80 + 68 * j} 2;frames 2");
-        for (int i = 0; i < 7; i++) for (int j = 0; j < 4; j++) drags.Add($"drag {428 + 68 * i} {80 + 68 * j} {428 + 68 * i} {80 + 68 * (j + 2)} 2;frames 2");
-        return string.Join(";", drags);
-    }
 
     [Fact]
     public void AWonWorldBattleAddsTheServersTrophiesSpendsALifeAndShowsTheNewRank()
@@ -61,8 +53,8 @@ public class PvpTests
         JArray saved = JArray.Parse(File.ReadAllText(file));
         foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
         File.WriteAllText(file, saved.ToString());
-        string run = GameRun.Play(data, LivesMailTests.Map + ";" + SaveName + ";click " + Board + "Bottom/ButtonBattle;frames 200;" + Sweep()
-            + ";frames 400;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1531");
+        string run = GameRun.Play(data, LivesMailTests.Map + ";" + SaveName + ";click " + Board + "Bottom/ButtonBattle;frames 200;" + BattleTests.Sweeps(1, false)
+            + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1531");
         string[] screens = run.Split("Main Camera");
         Assert.Contains("LabelTrophies \"+15\"", screens[1]);
         Assert.Contains("LabelRank \"Rank: Arena Rookie\"", screens[1]);
@@ -90,7 +82,7 @@ public class PvpTests
         foreach (string stat in new[] { "StatWeapon", "StatMagic", "StatPet" }) saved[0][stat] = 50000;
         File.WriteAllText(file, saved.ToString());
         string run = GameRun.Play(data, LivesMailTests.Map + ";click scene/Map_wrapper/profileFriend(Clone);frames 30;screen;click UIRoot/PanelPVP/Center/Quest/ButtonBattle;frames 200;"
-            + Sweep() + ";frames 400;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1541");
+            + BattleTests.Sweeps(1, false) + ";frames 100;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;screen", "1541");
         string[] screens = run.Split("Main Camera");
         Assert.Contains("LabelNPCName \"Player 1542\"", screens[1]);
         Assert.Contains("Label \"Player 1542 (Lvl 1)\"", screens[2]);
