@@ -593,7 +593,7 @@ public abstract class DataManager
                 OnPVPFightLoaded(new DBResponsePVPLoadFight(false, request.www.error));
                 break;
             case DBCom.Type_PVPFightSave:
-                OnPVPFightSavedResponse(new DBResponsePVPSaveFight(false, request.www.text));
+                OnPVPFightSavedResponse(new DBResponsePVPSaveFight(false, request.www.error));
                 break;
             default:
                 if (request.callback != null)
@@ -1412,7 +1412,10 @@ public abstract class DataManager
         {
             playerData.NodeID = questIndex;
         }
-        Session.GetInstance().currentMapLocation.story.starCount = -1;
+        if (Session.GetInstance().currentMapLocation != null)
+        {
+            Session.GetInstance().currentMapLocation.story.starCount = -1;
+        }
         playerData.Gold += gold;
         if (questValue > maxValue)
         {

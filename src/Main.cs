@@ -363,6 +363,8 @@ public class Loader : MonoBehaviour
        
         lblText.text = "Loading game files...";
         UIEventListener.Get(btnDownload.gameObject).onClick += onDownloadClick;
+        btnDownload.onClick.AddListener(() => { onDownloadClick(btnDownload.gameObject); });
+        btnRetry.onClick.AddListener(() => { RetryConnection(); });
     }
     void OnEnable()
     {
@@ -413,9 +415,6 @@ public class Loader : MonoBehaviour
                 btnDownload.gameObject.SetActive(true);
                 btnDownload.enabled=true;
                 btnDownload.interactable = true;
-
-                // Each pass through this branch adds another listener to the button.
-                btnDownload.onClick.AddListener(() => { onDownloadClick(btnDownload.gameObject); });
             }
             else
             {
@@ -533,7 +532,6 @@ public class Loader : MonoBehaviour
             btnRetry.gameObject.SetActive(true);
             btnRetry.interactable = true;
             btnRetry.enabled = true;
-            btnRetry.onClick.AddListener(() => { RetryConnection(); });
             if (isDownloadingObb)
             {
                 StopCoroutine("Load");

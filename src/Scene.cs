@@ -73,20 +73,25 @@ public abstract class Scene : ICommandHandler {
 
 				case Commands.LoadStore:
 				string id = ((CommandLoadStore)c).productIdentifier;
-				// Only these three ids open a store; any other id does nothing.
+				// The founder, gold, energy refill and story ids open a store; any other id does nothing.
 				switch (id) {
 					case "FOUNDER":
+					case "DRAGONSLAYERPACKAGE":
 					ui.LoadFrameStore("FOUNDER");
 					break;
 					case "GOLD":
 					ui.LoadFrameStore("GOLD");
 					break;
 					case "ENERGYREFILL":
-					// The energy refill product's details come from the IAP store, not from the
-					// frame.
-					FrameStore frame = ui.LoadFrameStore("ENERGYREFILL");
+					// The energy refill and story products' details come from the IAP store, not
+					// from the frame.
+					FrameStore frame = ui.LoadFrameStore(id);
 					SydeTia.IProduct IProduct = SydeTia.IAPStore.GetProduct(id);
-					frame.ShowProduct(IProduct.GetProductID(), "ENERGY REFILL", IProduct.GetDescription(), IProduct.GetPrice() );
+					frame.ShowProduct(IProduct.GetProductID(), id == "ENERGYREFILL" ? "ENERGY REFILL" : id, IProduct.GetDescription(), IProduct.GetPrice() );
+					break;
+					default:
+					if (id.StartsWith("STORY"))
+						goto case "ENERGYREFILL";
 					break;
 				}
 

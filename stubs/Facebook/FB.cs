@@ -6,8 +6,10 @@
 //    "requests":[{"id":"1","from":{"id","name"},"to":{"id","name"},"message":"...","data":"{\"type\":\"1\"}","title":"...","created_time":"..."}]}
 // Graph calls answered: GET me?fields=... (the local user, its picture and friends), GET me/apprequests
 // (the requests addressed to the local user), DELETE /{request id}. AppRequest adds one request a
-// recipient (every friend when no recipient is named). The access token is "fblocal-" + the user id.
-// Callbacks run on the next frame, as the SDK answers after its dialogs and round trips.
+// recipient (every friend when no recipient is named). The access token is "fblocal-" + the user id;
+// the data file's "session" keeps it from login to LogOut, and FB.Init restores it for the same user.
+// Callbacks run on the next frame, as the SDK answers after its dialogs; Graph calls answer after a
+// network round trip (RoundTrip seconds).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +57,8 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        static readonly Queue<Action> pending = new Queue<Action>();
+        static readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>>();
+        const float RoundTrip = 0.3f;
         static Pump pump;
 
         static string UserId { get { return Environment.GetEnvironmentVariable("FB_USER_ID") ?? "1001"; } }
@@ -65,7 +68,11 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
-            Later(() => { if (onInitComplete != null) onInitComplete(); });
+            Later(() =>
+            {
+                if (FBData.Load().session == "fblocal-" + UserId) AccessToken.CurrentAccessToken = new AccessToken { TokenString = "fblocal-" + UserId };
+                if (onInitComplete != null) onInitComplete();
+            });
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
@@ -73,6 +80,7 @@ namespace Facebook.Unity
             Later(() =>
             {
                 AccessToken.CurrentAccessToken = new AccessToken { TokenString = "fblocal-" + UserId };
+                Session(AccessToken.CurrentAccessToken.TokenString);
                 var granted = new JArray((permissions ?? Enumerable.Empty<string>()).Cast<object>().ToArray());
                 Answer(callback, Result.Ok(new JObject
                 {
@@ -83,11 +91,18 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+        public static void LogOut() { AccessToken.CurrentAccessToken = null; Session(null); }
+
+        static void Session(string token)
+        {
+            FBData file = FBData.Load();
+            file.session = token;
+            file.Save();
+        }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            Later(() => Answer(callback, Graph(query, method)));
+            Later(() => Answer(callback, Graph(query, method)), RoundTrip);
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -208,9 +223,9 @@ namespace Facebook.Unity
             throw new FormatException("Unbalanced fields: " + s);
         }
 
-        static void Later(Action a)
+        static void Later(Action a, float seconds = 0)
         {
-            lock (pending) pending.Enqueue(a);
+            lock (pending) pending.Add(new KeyValuePair<float, Action>(Time.realtimeSinceStartup + seconds, a));
             if (pump == null || !pump)
             {
                 var go = new GameObject("FacebookStandIn");
@@ -222,7 +237,11 @@ namespace Facebook.Unity
         internal static void RunPending()
         {
             Action[] now;
-            lock (pending) { now = pending.ToArray(); pending.Clear(); }
+            lock (pending)
+            {
+                now = pending.Where(p => p.Key <= Time.realtimeSinceStartup).Select(p => p.Value).ToArray();
+                pending.RemoveAll(p => p.Key <= Time.realtimeSinceStartup);
+            }
             foreach (Action a in now)
             {
                 try { a(); }
@@ -230,7 +249,7 @@ namespace Facebook.Unity
             }
         }
 
-        /// <summary>Runs the callbacks queued during the previous frame.</summary>
+        /// <summary>Runs the callbacks that are due: those queued before this frame, and round trips that have ended.</summary>
         sealed class Pump : MonoBehaviour
         {
             void Update() { RunPending(); }
@@ -259,6 +278,7 @@ namespace Facebook.Unity
     {
         public List<FBPerson> friends = new List<FBPerson>();
         public List<FBRequest> requests = new List<FBRequest>();
+        public string session;
 
         static string FilePath
         {

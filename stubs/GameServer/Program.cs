@@ -64,9 +64,16 @@ public static class Program
 		root = Env("GAME_ROOT", null) ?? FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory)
 			?? throw new Exception("GAME_ROOT not set and no folder with src/Resources above here");
 		state = File.Exists(statePath) ? JsonConvert.DeserializeObject<State>(File.ReadAllText(statePath)) : new State();
-		HttpListener listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
+		HttpListener listener;
+		while (true)
+		{
+			listener = new HttpListener();
+			listener.Prefixes.Add(url);
+			// .NET on Linux can throw this when a connection arrives while the listener starts, leaving its
+			// socket unreferenced but bound: collect it, then start a new one.
+			try { listener.Start(); break; }
+			catch (ArgumentNullException e) { Console.WriteLine("Listener start failed, retrying: " + e); GC.Collect(); GC.WaitForPendingFinalizers(); }
+		}
 		Console.WriteLine("Game server stand-in on " + url + " (state " + statePath + ", game " + root + ")");
 		while (true)
 		{

@@ -58,10 +58,12 @@ namespace UnityEngine
             return all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && EndsWithPath(g, parts, true));
         }
 
-        /// <summary>What a pointer click on the object does: IPointerClickHandler.OnPointerClick on its components, then SendMessage("OnClick").</summary>
+        /// <summary>What a pointer click on the object does: IPointerClickHandler.OnPointerClick on its components, then SendMessage("OnClick"); nothing where its colliders are all disabled.</summary>
         public static void Click(GameObject go)
         {
             if (!go.activeInHierarchy) { Debug.LogWarning("Engine.Click: " + go.name + " is not active"); return; }
+            Collider[] colliders = go.components.OfType<Collider>().ToArray();
+            if (colliders.Length > 0 && !colliders.Any(c => c.enabled)) { Debug.LogWarning("Engine.Click: " + go.name + "'s collider is disabled"); return; }
             var data = new PointerEventData(EventSystem.current) { pointerPress = go };
             foreach (Component c in go.components.ToArray())
                 if (c is IPointerClickHandler h && !c.destroyed)

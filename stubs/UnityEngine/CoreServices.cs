@@ -43,7 +43,12 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(gameRoot, "src", "StreamingAssets"); } }
         public static string absoluteURL { get { return ""; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>Reachable, or NotReachable under the setting GAME_OFFLINE=1.</summary>
+        public static NetworkReachability internetReachability { get; set; } = Reachability();
+        static NetworkReachability Reachability()
+        {
+            return Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
         public static string loadedLevelName { get; internal set; } = "";
         /// <summary>The last URL the game asked to open (nothing is opened).</summary>
@@ -55,7 +60,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             root = data = null; lastOpenedURL = null; loadedLevelName = "";
-            internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            internetReachability = Reachability();
         }
     }
 

@@ -86,7 +86,7 @@ public class BattleTests
         string data = GameRun.NewData();
         string run = GameRun.Play(data, NewGuest + ";screen;" + Chain((0, 0), (1, 0), (2, 0)) + ";frames 80;screen;" + Sweeps(15, false)
             + ";frames 60;screen;click UIRoot/PanelVictory/Center/ButtonReplay;frames 60;click UIRoot/PanelReward/Anchor/Quest/ButtonContinue;frames 30;"
-            + "click UIRoot/PanelReward/Anchor/SpineChest;frames 60;screen;click UIRoot/PanelReward/Anchor/Details/ButtonContinue;frames 100;screen");
+            + "click UIRoot/PanelReward/Anchor/SpineChest;frames 60;click UIRoot/PanelReward/Anchor/SpineChest;frames 10;screen;click UIRoot/PanelReward/Anchor/Details/ButtonContinue;frames 100;screen");
         return (data, GameRun.Screens(run));
     });
 

@@ -59,8 +59,8 @@ public static class GameRun
         throw new Exception("game server stand-in did not start");
     }
 
-    /// <summary>Runs the host with the data folder and the typed lines; returns what it printed.</summary>
-    public static string Play(string data, string lines, string fbUser = "1001")
+    /// <summary>Runs the host with the data folder, the typed lines and any further settings; returns what it printed.</summary>
+    public static string Play(string data, string lines, string fbUser = "1001", params (string name, string value)[] settings)
     {
         EnsureServer();
         var psi = new ProcessStartInfo("dotnet", Path.Combine(Root, "host/bin/Debug/net10.0/Host.dll"))
@@ -69,6 +69,7 @@ public static class GameRun
         psi.Environment["GAME_SERVER"] = ServerUrl;
         psi.Environment["FB_USER_ID"] = fbUser;
         psi.Environment["FB_USER_NAME"] = "Player " + fbUser;
+        foreach (var (name, value) in settings) psi.Environment[name] = value;
         using (Process p = Process.Start(psi))
         {
             var err = p.StandardError.ReadToEndAsync();
@@ -78,6 +79,15 @@ public static class GameRun
             if (!p.WaitForExit(120000)) { p.Kill(); throw new Exception("host did not end"); }
             return output + "\n--- stderr ---\n" + err.Result;
         }
+    }
+
+    /// <summary>An address on this machine where nothing listens.</summary>
+    public static string ClosedUrl()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return url;
     }
 
     /// <summary>The first start: the content download, then the Login scene.</summary>

@@ -8,7 +8,8 @@ using Xunit;
 
 public class LivesMailTests
 {
-    public const string Map = "frames 10;click " + GameRun.Buttons + "ButtonLoginFB;frames 60;click " + GameRun.Buttons + "ButtonPlayLocal;frames 700;"
+    /// <summary>A later start of a signed-in player: the sign-in's sync, Play, the map, its first-visit tip closed.</summary>
+    public const string Map = "frames 60;click " + GameRun.Buttons + "ButtonPlayLocal;frames 700;"
         + "click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 30";
 
     /// <summary>A new player signed in as fbUser who made a character (friends and requests from the given sign-in data, if any).</summary>

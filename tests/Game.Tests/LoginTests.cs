@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DBEntities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -75,11 +73,9 @@ public class LoginTests
         string data = GameRun.NewData();
         GameRun.Play(data, GameRun.Download);
         string url = GameRun.ServerUrl;
-        var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-        GameRun.ServerUrl = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
+        GameRun.ServerUrl = GameRun.ClosedUrl();
         string run;
-        try { run = GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonLoginFB;frames 3;screen;frames 60;screen", "9004"); }
+        try { run = GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonLoginFB;frames 10;screen;frames 60;screen", "9004"); }
         finally { GameRun.ServerUrl = url; }
         string[] screens = GameRun.Screens(run, "UIRoot");
         Assert.Contains("PanelSync", screens[0]);

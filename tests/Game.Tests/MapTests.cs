@@ -35,7 +35,7 @@ public class MapTests
     {
         string[] s = GameRun.Screens(GameRun.Play(Player(Quests(1)), ToMap + "click scene/Map_wrapper/1Story/Boss_5;frames 30;screen"));
         string map = s[0];
-        Assert.Contains("1Story\n      Quest_1\n        Slider\n      Quest_2\n      Quest_3\n      Shop_1\n      Quest_4\n      Boss_5\n    2Story\n    profile(Clone)", map);
+        Assert.Contains("1Story\n      Quest_1\n        Slider\n      Quest_2\n      Quest_3\n      Quest_9\n      Shop_1\n      Quest_4\n      Boss_5\n    2Story\n    profile(Clone)", map);
         Assert.Contains("PanelMapBanner\n    Label \"Greenwood Vale\"", map);
         Assert.Contains("\"Welcome to the world map. Continue your adventure by pressing red buttons on the path!\"", map);
         Assert.Contains("LabelObjectiveTitle \"You must be level 4 to unlock this battle. Complete more quests to level up!\"\n        Locked\n          LabelLocked \"Quest #5 is locked.\"", s[1]);
@@ -63,21 +63,29 @@ public class MapTests
     }
 
     [Fact]
-    public void ALockedNodeSavesItsTicketAsksFriendsForKeysAndOpensWithThreeKeysOrAKeyUpgrade()
+    public void ALockedNodeSavesItsTicketAsksFriendsForKeysOffersItsStoresAndOpensItsChildWithThreeKeysOrAKeyUpgrade()
     {
         string data = Player(Quests(2, 3));
-        string locked = GameRun.Screens(GameRun.Play(data, ToMap + Node(3) + "screen;click " + Quest + "ButtonFriends;frames 60"))[1];
-        Assert.Contains("Until the Next Key\"", locked);
+        string[] s = GameRun.Screens(GameRun.Play(data, ToMap + Node(3) + "screen;click " + Quest + "ButtonFriends;frames 60;click " + Quest + "ButtonShop;frames 30;screen;"
+            + "click UIRoot/PanelStore/Anchor/ButtonBuy;frames 30;screen;click UIRoot/PanelHelper/Anchor/goText/ButtonClose;frames 5;" + Node(9) + "screen;"
+            + "click UIRoot/PanelQuest/Top/ButtonClose;frames 10;" + Node(3) + "click " + Quest + "ButtonFounder;frames 30;screen"));
+        Assert.Contains("Until the Next Key\"", s[1]);
+        Assert.Contains("LabelTitle \"STORY01\"", s[2]);
+        Assert.Contains("Label \"Transaction could not be completed. \\nERROR: Failed to complete purchase.\"", s[3]);
+        Assert.Contains("LabelLocked \"Quest #9 is locked.\"", s[4]);
+        Assert.Contains("PanelShopUpgradePackages", s[5]);
         Assert.Equal(3, (int)JArray.Parse(File.ReadAllText(Path.Combine(data, "DB", "DBEntities.PlayerData. DBEntities.sqo")))[0]["NodeTickets"].Single()["NodeID"]);
         JArray asked = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "facebook.json")))["requests"];
         Assert.Equal(new[] { "1002", "1003" }, asked.Select(r => (string)r["to"]["id"]));
         Assert.All(asked, r => Assert.Equal("{\"type\":\"2\", nodeid:\"3 \"}", (string)r["data"]));
 
         // One friend's ticket and two whole 8-hour windows since the node's last battle make 3 keys.
-        string keys = GameRun.Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["NodeTickets"] = new JArray(new JObject { ["NodeID"] = 3,
-            ["Tickets"] = new JArray(), ["strTickets"] = new JArray("1002"), ["lastBattleCompleted"] = DateTime.UtcNow.AddHours(-17) }); }), ToMap + Node(3) + "screen"))[1];
-        Assert.Contains("LabelTitle \"You have all 3 Keys!\"", keys);
-        Assert.Contains("ButtonFounder", keys);
+        string[] keys = GameRun.Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["NodeTickets"] = new JArray(new JObject { ["NodeID"] = 3,
+            ["Tickets"] = new JArray(), ["strTickets"] = new JArray("1002"), ["lastBattleCompleted"] = DateTime.UtcNow.AddHours(-17) }); }), ToMap + Node(3) + "screen;click UIRoot/PanelQuest/Top/ButtonClose;frames 10;"
+            + Node(9) + "click " + Quest + "ButtonBattle;frames 60;screen"));
+        Assert.Contains("LabelTitle \"You have all 3 Keys!\"", keys[1]);
+        Assert.Contains("ButtonFounder", keys[1]);
+        Assert.Contains("Label \"Shrine Sprite (Lvl 2)\"", keys[2]);
 
         string skeletonKey = GameRun.Screens(GameRun.Play(Player(p => { Quests(2, 3)(p); p["Upgrades"] = new byte[] { 0, 0, 0x20, 0, 0, 0, 0, 0 }; }), ToMap + Node(3) + "screen"))[1];
         Assert.Contains("LabelTitle \"You have all 3 Keys!\"", skeletonKey);

@@ -30,6 +30,7 @@ public class OptionsTests
         Assert.DoesNotContain("ButtonLoginFB", screens[1]);
         Assert.Contains("LabelDescription \"You have been successfully logged out.\"", screens[2]);
         Assert.Contains("ButtonLoginFB", screens[2]);
+        Assert.Contains("ButtonLoginFB", GameRun.Play(data, "frames 30;screen"));
     }
 
     [Fact]

@@ -22,9 +22,9 @@ public class PvpTests
         JObject named = GameRun.OnServer("1512");
         string rivalName = PVPNames.GetName((int)named["Name1"], (int)named["Name2"], (int)named["Name3"]);
 
-        string data = LivesMailTests.NewPlayer("1511", Friends("1512"));
-        string run = GameRun.Play(data, "frames 10;click " + GameRun.Buttons + "ButtonPlayLocal;frames 700;click UIRoot/PanelHelper/Anchor/goTitleDesc/ButtonClose;frames 30;"
-            + "click UIRoot/PanelMapMenu/ButtonPVP;frames 30;screen;click UIRoot/PanelPVPPreReq/Fore/ButtonConnect;frames 60;"
+        string data = GameRun.Guest();
+        File.WriteAllText(Path.Combine(data, "facebook.json"), Friends("1512").ToString());
+        string run = GameRun.Play(data, GameRun.ToMap + ";click UIRoot/PanelMapMenu/ButtonPVP;frames 30;screen;click UIRoot/PanelPVPPreReq/Fore/ButtonConnect;frames 60;"
             + "click " + Name + "Name1/ButtonNext;click " + Name + "Name3/ButtonPrev;screen;click " + Name + "ButtonSave;frames 30;screen;"
             + "click " + Board + "Top/ButtonFriends;frames 5;screen;click " + Board + "PanelClip/PanelClipContents/Grid/UserRank0;frames 30;screen;"
             + "click UIRoot/PanelInsult/Top/ButtonClose;frames 30;click " + Board + "Bottom/ButtonTitles;frames 30;screen", "1511");
