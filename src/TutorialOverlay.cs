@@ -6,8 +6,6 @@ using UnityEngine;
 using Spine;
 using Spine.Unity;
 
-
-
 using UnityEngine.UI;
 
 

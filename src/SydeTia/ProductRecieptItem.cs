@@ -1,4 +1,3 @@
-
 namespace SydeTia
 {
     /// <summary>

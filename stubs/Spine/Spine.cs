@@ -116,7 +116,6 @@ namespace Spine
         public List<Slot> DrawOrder { get; private set; }
         public float R = 1, G = 1, B = 1, A = 1;
         public float Time { get; set; }
-        public string SkinName { get; private set; }
 
         public Skeleton(SkeletonData data)
         {
@@ -137,7 +136,7 @@ namespace Spine
             return made;
         }
 
-        public void SetSkin(string skinName) { SkinName = skinName; }
+        public void SetSkin(string skinName) { }
 
         public void SetSlotsToSetupPose()
         {

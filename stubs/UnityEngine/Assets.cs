@@ -204,7 +204,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => props[name] = value;
         public void SetVector(string name, Vector4 value) => props[name] = value;
         public void SetTexture(string name, Texture value) => props[name] = value;
-        public float GetFloat(string name) => Get(name, 0f);
         public Color GetColor(string name) => props.TryGetValue(name, out var v) ? (v is Vector4 q ? (Color)q : v is Color c ? c : Color.white) : Color.white;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
     }

@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             foreach (GameObject g in all.ToArray()) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             all.Clear(); behaviours.Clear(); destroyQueue.Clear(); invokes.Clear(); Coroutine.all.Clear();
-            scenes.Clear(); pendingScene = null; Errors.Clear(); quitSent = QuitRequested = false;
+            scenes.Clear(); pendingScene = null; quitSent = QuitRequested = false;
             Time.timeD = Time.realD = Time.fixedD = 0; Time.frameCount = 0; Time.deltaTime = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             tick = 0; outsideBusy = PoolBusy();
             Input.Clear();

@@ -101,8 +101,6 @@ namespace UnityEngine
     {
         /// <summary>Seconds one frame advances time by (fixed, so runs repeat).</summary>
         public static float FrameStep = 1f / 30f;
-        /// <summary>Exceptions the game threw from messages, coroutines and invokes (logged, as the engine does, and kept here).</summary>
-        public static readonly List<Exception> Errors = new List<Exception>();
         public static bool InFrame { get; private set; }
         /// <summary>When set (the default), a frame first waits for the web requests in flight, so runs repeat frame for frame.</summary>
         public static bool WaitForWeb = true;
@@ -272,9 +270,9 @@ namespace UnityEngine
                     .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args && !x.IsGenericMethodDefinition);
             return methods[(type, name, args)] = m;
         }
+        /// <summary>An exception the game threw from a message, coroutine or invoke: logged, as the engine does.</summary>
         internal static void Report(Exception e)
         {
-            Errors.Add(e);
             Debug.LogException(e);
         }
 

@@ -76,7 +76,6 @@ namespace UnityEngine
                 : new[] { one };
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         /// <summary>A blank asset of the asked type (a placeholder GameObject for GameObject).</summary>
         internal static Object Placeholder(Type type, string name)

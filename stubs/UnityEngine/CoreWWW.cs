@@ -68,7 +68,6 @@ namespace UnityEngine
                     else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 using HttpResponseMessage resp = await http.SendAsync(req);
                 byte[] body = await resp.Content.ReadAsByteArrayAsync();
-                responseHeaders = resp.Headers.Concat(resp.Content.Headers).ToDictionary(h => h.Key.ToUpperInvariant(), h => string.Join(", ", h.Value));
                 if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
                 data = body;
             }
@@ -98,7 +97,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
             }
         }
-        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
         /// <summary>A blank texture (nothing is decoded).</summary>
         public Texture2D texture { get { return tex ?? (tex = new Texture2D(2, 2) { name = url }); } }
         /// <summary>No asset bundles are built here.</summary>

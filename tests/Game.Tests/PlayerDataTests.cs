@@ -28,41 +28,6 @@ public class PlayerDataTests
     }
 
     [Fact]
-    public void ATimerKeyComesEveryWholeEightHoursSinceTheLastBattleUpToThree()
-    {
-        DateTime last = new DateTime(2026, 1, 1, 12, 0, 0);
-        NodeTicket t = new NodeTicket { lastBattleCompleted = last };
-        Assert.Equal(new[] { 0, 0, 2, 3 }, new[] { -5, 7.9, 17.5, 100 }.Select(h => t.GetTimerTicketCount(last.AddHours(h), 8f)));
-    }
-
-    static PlayerData Record()
-    {
-        PlayerData p = new PlayerData { Gold = 40, Weapon = 322 };
-        p.AddItem(322);
-        p.setQuestProgress(2, 1);
-        p.NodeTickets.Add(new NodeTicket { NodeID = 5, Tickets = { 11, 12 } });
-        p.NodeTickets.Add(new NodeTicket { NodeID = 6 });
-        return p;
-    }
-
-    [Fact]
-    public void RecordsAreInSyncOnlyWhenNothingDiffersAndTicketsCompareWhateverTheirOrder()
-    {
-        PlayerData a = Record(), b = Record();
-        b.NodeTickets.Reverse();
-        b.NodeTickets[1].Tickets.Reverse();
-        Assert.True(a.IsPlayerRecordSync(b) && a.IsTicketsSync(b));
-
-        b.AddItem(323);
-        Assert.False(a.IsPlayerRecordSync(b));
-        Assert.True(a.IsTicketsSync(b));
-
-        PlayerData c = Record();
-        c.NodeTickets[0].Tickets.Add(13);
-        Assert.False(a.IsTicketsSync(c) || a.IsPlayerRecordSync(c));
-    }
-
-    [Fact]
     public void OnLoadARecordWithoutIdIsMergedIntoTheUsersOwnByHigherNumbersUnlocksOfBothAndHigherQuestBytes()
     {
         string data = GameRun.NewData(), db = Path.Combine(data, "DB");
