@@ -40,9 +40,8 @@ public static class GameRun
     public static void EnsureServer()
     {
         if (server != null && !server.HasExited) return;
-        var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-        ServerUrl = "http://127.0.0.1:" + port;
+        ServerUrl = ClosedUrl();
+        int port = new Uri(ServerUrl).Port;
         ServerData = Path.Combine(NewData(), "server.json");
         var psi = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs/GameServer/bin/Debug/net10.0/GameServer.dll"))
             { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
@@ -81,7 +80,7 @@ public static class GameRun
         }
     }
 
-    /// <summary>An address on this machine where nothing listens.</summary>
+    /// <summary>An address on this machine where nothing listens (yet).</summary>
     public static string ClosedUrl()
     {
         var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
