@@ -101,8 +101,8 @@ public class AnimShaderOffset : MonoBehaviour {
 				// Speed is applied toward toVal whatever its sign, so speed is expected to be
 				// positive.
 				current = (toVal > fromVal) ? fromVal + elapsed*speed : fromVal - elapsed*speed;
-				// The stop test goes by the sign of speed, not by the direction of travel.
-				if ((speed < 0 && current >= toVal) || (speed >= 0 && current <= toVal)) {
+				// The stop test goes by the direction of travel.
+				if ((toVal > fromVal && current >= toVal) || (toVal <= fromVal && current <= toVal)) {
 					isMoving = false;
 					current = toVal;
 					if (callback != null)
