@@ -216,11 +216,20 @@ public class Assets {
             // Iterates a copy because a failed load is removed from loads inside the loop.
             foreach (WWW load in loads.ToArray())
             {
-                // A failed load is dropped without notifying its listeners, and its listener entry
-                // stays in the dictionary.
+                // A failed load is dropped after its listeners are told STATUS_NOT_FOUND, and its
+                // listener entry is removed from the dictionary.
                 if ( load.error != null)
                 {
                     Say.p("Load Failed" + load.error + "\n" + load.url + "\n", SayVerbosity.Debugging);
+                    if (listeners.ContainsKey(load.url))
+                    {
+                        List<AssetRequest> failed = listeners[load.url];
+                        listeners.Remove(load.url);
+                        foreach (AssetRequest a in failed)
+                        {
+                            a.caller.Notify(new EventGeneric(STATUS_NOT_FOUND, (AssetResponse)null));
+                        }
+                    }
                     load.Dispose();
 
                     if (loads.Contains(load))
@@ -369,12 +378,19 @@ public class Assets {
 			}
 			else
 			{
-				GetAsset(assetName, callers);
+				return GetAsset(assetName, callers);
 			}
 		}
 		else
 		{
             WWWLoad(assetName, bundleName, callers);
+            if (listeners.ContainsKey(bundleName))
+            {
+                foreach (AssetRequest r in listeners[bundleName])
+                {
+                    r.bundleName = bundleName;
+                }
+            }
 		}
 
 		return null;
