@@ -239,7 +239,10 @@ public class AudioMan
 
         foreach (AudioSource audioS in allAudioSources)
         {
-            audioS.Stop();
+            if (audioS != null)
+            {
+                audioS.Stop();
+            }
         }
     }
 
@@ -365,7 +368,7 @@ public class AudioMan
 				for (int j=0; j < src.Count; j++)
 				{
 					AudioSource chosen = src[j];
-					if ( chosen.clip == t.clip)
+					if (chosen != null && chosen.clip == t.clip)
 					{
 					
 						Debug.Log ("SETTING VOLUME to: " + vol); 	
@@ -399,7 +402,7 @@ public class AudioMan
 			for (int j=0; j < src.Count; j++)
 			{
 				AudioSource chosen = src[j];
-				if ( chosen.clip == t.clip)
+				if (chosen != null && chosen.clip == t.clip)
 				{
 					
 					Fader f = chosen.gameObject.GetComponent<Fader>();
