@@ -211,7 +211,7 @@ public class Avatar : MonoBehaviour, INotify
 			{
 				// A non-null response means the asset is already available, so it is stored at
 				// once instead of waiting for Notify.
-				onAssetLoadComplete(assetname, assetresponse.rawObject);
+				loadedAssets[assetname] = assetresponse.rawObject;
 			}
 		}
 
@@ -317,8 +317,8 @@ public class Avatar : MonoBehaviour, INotify
 		SkeletonData skeletonData = type.GetSkeletonData();
 
 		skeleton = gameObject.AddComponent<SpineAvatar>();
-		// This needs a non-null entity: NPCs use the fore material, all others the back material.
-		skeleton.Init(skeletonData, entity.type == EntityType.NPC ? materialFore : materialBack);
+		// NPCs use the fore material; all others, including avatars with no entity, the back material.
+		skeleton.Init(skeletonData, entity != null && entity.type == EntityType.NPC ? materialFore : materialBack);
 		PlayIdle();
 
 		LoadComplete();
