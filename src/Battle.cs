@@ -59,9 +59,9 @@ public class Battle {
 
 	public void setIndex()
 	{
-		// Unity's int Random.Range excludes the upper bound, so the last entry of npcInfo is never
-		// picked; with one entry the index is always 0. An empty array gives -1.
-		NPCIndex = Random.Range (0, npcInfo.Length - 1);
+		// Unity's int Random.Range excludes the upper bound, so any entry of npcInfo can be
+		// picked; with one entry the index is always 0. An empty array gives 0.
+		NPCIndex = Random.Range (0, npcInfo.Length);
 	}
 }
 
