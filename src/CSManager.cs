@@ -136,6 +136,12 @@ public class CSManager : MonoBehaviour
 				}
 			}
 		}
+
+		// Nothing to load, start now
+		if (linkage.Count <= 0)
+		{
+			delayedStart();
+		}
 	}
 	
 	public void loadComplete(Entity ent)
@@ -193,7 +199,7 @@ public class CSManager : MonoBehaviour
 				string[] paramz = comm.Split(',');
 
 				// Get the associated Avatar
-				Avatar avt = avts.ContainsKey(paramz[1]) ? avts[paramz[1]] : null;
+				Avatar avt = (paramz.Length > 1 && avts.ContainsKey(paramz[1])) ? avts[paramz[1]] : null;
 				
 				// Find out what command to execute
 				switch (paramz[0])
