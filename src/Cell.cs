@@ -180,6 +180,8 @@ public class Cell
     this.isCritical = false;
     this.isBomb = false;
     this.isHeal = false;
+    this.isWin = false;
+    this.isQuest = false;
     this.hasGem = false;
     this.isSelected = false;
     this.isBlastPending = false;
