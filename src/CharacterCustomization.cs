@@ -35,11 +35,13 @@ public class CharacterCustomization : MonoBehaviour {
 		}
 		FileStream file;
 		byte[] result = null;
-		// The stream is left open; the int cast limits reads to 2 GB.
+		// The stream is closed after reading; the int cast limits reads to 2 GB.
 		file = new FileStream(path, FileMode.Open, FileAccess.Read);
 		BinaryReader r = new BinaryReader(file);
 		long numBytes = new FileInfo(path).Length;
 		result = r.ReadBytes((int)numBytes);
+		r.Close();
+		file.Close();
 		return result;
 	}
 }
