@@ -155,9 +155,9 @@ public class DataManagerWeb : DataManager {
 	
 	public override PlayerData GetPlayerData(int playerID) {
 		Debug.Log ("Get player data from manager");
-		// Single throws when no cached player has this ID, unlike the other getters, which return
-		// null.
-		return Players.Single(s => s.Value.ID == playerID).Value;
+		// Returns null when no cached player has this ID, like the other getters.
+		PlayerData player;
+		return Players.TryGetValue(playerID, out player) ? player : null;
 	}
 	
 	public override NodeScores GetNodeScores(int nodeID) {
