@@ -140,9 +140,9 @@ public class Entity
     // Would another round of HP modification cause the character to perish? Used to figure out
     // if we want to allow another round to given apply effects.
     public bool IsHPModFatal() {
-        // Compares a signed sum against current HP, so only a positive total at least equal to hp
-        // counts as fatal.
-        return hpMod >= statsCurrent.hp;
+        // Damage accumulates as a negative sum, so a total loss at least equal to hp counts as
+        // fatal.
+        return -hpMod >= statsCurrent.hp;
     }
 
     // Estimate the HP after next "mod pass"
