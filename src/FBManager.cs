@@ -114,6 +114,7 @@ public class FBManager : MonoBehaviour {
 				FBUserResponse u = JsonConvert.DeserializeObject<FBUserResponse>(result.RawResult); // New Method, Json.Net deserialization
 				if (u != null) {
 					me = u;
+					friends.Clear();
 					FBUserData self = new FBUserData();
 					self.id = me.id;
 					self.name = me.name;
