@@ -28,8 +28,8 @@ public abstract class Frame : ICommandHandler, INotify {
 	/// </summary>
 	/// <returns>The bounds of this Frame in its parent's local coords.</returns>
 	public virtual Bounds GetWorldBounds (bool forceDirty = false) {
-		// GetViewportBounds uses the same flag. Whichever runs first clears it, so the other
-		// returns its old cache unless forceDirty is passed.
+		// GetViewportBounds uses the same flag. Whichever runs first clears it, so both caches
+		// are rebuilt together.
 		if (isBoundsDirty || forceDirty) {
 			isBoundsDirty = false;
 			// Sentinels that the first renderer found replaces. With no MeshRenderer below the
@@ -41,6 +41,7 @@ public abstract class Frame : ICommandHandler, INotify {
 			
 			_worldBounds = new Bounds();
 			_worldBounds.SetMinMax(min, max);
+			_viewportBounds = Utilities.GetViewportBounds(_worldBounds);
 		}
 		
 		return _worldBounds;
@@ -60,6 +61,7 @@ public abstract class Frame : ICommandHandler, INotify {
 			
 			Bounds worldBounds = new Bounds();
 			worldBounds.SetMinMax(min, max);
+			_worldBounds = worldBounds;
 			
 			// These are the bounds ContainsPoint tests, so points must be in viewport coordinates.
 			_viewportBounds = Utilities.GetViewportBounds(worldBounds);
