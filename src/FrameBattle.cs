@@ -378,23 +378,26 @@ public class FrameBattle : Frame
 			}
 			
 			
-				// Echoes replay the cast at time scale 10 from 90% of the cast length, 0.15s
-				// apart. A 1.0s cast gives echoes at 0.9, 1.05 and 1.2.
-				float echoTimer = playerTurnTime*.9f;
+				// Echoes replay the cast at time scale 10 from 90% of the cast length after the
+				// cast starts, 0.15s apart. A 1.0s cast gives echoes 0.9, 1.05 and 1.2 after its start.
+				float echoTimer = waitTime + 0.2f + playerTurnTime*.9f;
 				int hitCount = 1;
 				foreach(SolverResult echo in r.playerActNPCEchoes)
 				{
-					SequencedEventCombat se2 = new SequencedEventCombat(echoTimer);
-					se2.entity = left;
-					se2.anim = se.anim;
-					se2.animTimeScale = 10;
-					se2.result = echo;
-					sequencer.Add(se2);
+					if(se.anim != null)
+					{
+						SequencedEventCombat se2 = new SequencedEventCombat(echoTimer);
+						se2.entity = left;
+						se2.anim = se.anim;
+						se2.animTimeScale = 10;
+						se2.result = echo;
+						sequencer.Add(se2);
+					}
 
 
 					// The nth echo's damage lands at time + n * targetReactionTime * 0.1. A
 					// reaction time of 0.5 gives +0.05, then +0.1.
-					SequencedEventCombatTick tick = new SequencedEventCombatTick(time+hitCount*se2.anim.targetReactionTime*.1f);
+					SequencedEventCombatTick tick = new SequencedEventCombatTick(time+hitCount*(se.anim != null ? se.anim.targetReactionTime : 0f)*.1f);
 					tick.result = echo;
 					
 					tick.amount = Mathf.RoundToInt((float)echo.damage);
@@ -471,21 +474,23 @@ public class FrameBattle : Frame
 								reactionAnim = left.myAvatar.skeleton.state.Data.SkeletonData.FindAnimation(reaction.label);
 							}
 							
-							npcReactionTime = ea.targetReactionTime * scaleModifier;
-							npcReactionTime += reactionAnim.Duration * scaleModifier;
+							if(reactionAnim!=null)
+							{
+								npcReactionTime = ea.targetReactionTime * scaleModifier;
+								npcReactionTime += reactionAnim.Duration * scaleModifier;
 							
-							SequencedEventCombat sr = new SequencedEventCombat(playerReactionStart);
-							sr.entity = left;
-							sr.anim = reaction;
-							sr.animTimeScale = timeScale;
-							sr.result = results;
-							sr.isReaction = true;
-							sequencer.Add(sr);
-							
-							// The NPC turn only lengthens the timeline inside this reaction
-							// branch. An NPC cast with no reaction adds no time.
-							time += Mathf.Max(npcTurnTime, npcReactionTime);
+								SequencedEventCombat sr = new SequencedEventCombat(playerReactionStart);
+								sr.entity = left;
+								sr.anim = reaction;
+								sr.animTimeScale = timeScale;
+								sr.result = results;
+								sr.isReaction = true;
+								sequencer.Add(sr);
+							}
 						}
+						
+						// The NPC turn lengthens the timeline by the longer of its cast and reaction.
+						time += Mathf.Max(npcTurnTime, npcReactionTime);
 					}
 				}
 				// A dead NPC's self-heals are skipped entirely.
