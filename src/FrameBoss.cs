@@ -56,6 +56,7 @@ public class FrameBoss : TweenUIFrame
         if (boss != null)
         {
             string bossName = session.currentStory.boss.name;
+            LabelTitle.text = bossName;
         }
     }
 
