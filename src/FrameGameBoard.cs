@@ -789,7 +789,7 @@ public class FrameGameBoard : Frame
 					case(CellAttackResults.Hit):
 						break;
 					default:
-						CellAttackResults cellResultsCrit = triggeredCell.DamageGem(triggeredCell.breakValue); 
+						CellAttackResults cellResultsCrit = triggeredCell.isBreakableStone ? default(CellAttackResults) : triggeredCell.DamageGem(triggeredCell.breakValue); 
 
 						if(triggeredCell.isCritical) {
 							commandEvent.isCritSpecial = true;
