@@ -58,13 +58,15 @@ public class FrameHelperBattle : UIFrame {
         string txtMsg = cMsg;
 
         Boolean hasTitleChar = cMsg.Contains(']');
+        tColor = "";
+        sTitle = cMsg;
 
         if (hasTitleChar)
         {
             int lastIndexTitleText = txtMsg.IndexOf(']');
 
-            // tColor and sTitle are fields, so when a message lacks "]" or "[" the value from the
-            // previous message is kept.
+            // tColor and sTitle are fields reset for each message, so when a message lacks "]" or "["
+            // its body is shown without a coloured name.
             sTitle = txtMsg.Substring(txtMsg.LastIndexOf("]") + 1);
         }
 
