@@ -198,7 +198,7 @@ public class FrameLoginUIMobile : FrameLoginUI
         GameObject go = (GameObject)GameObject.Instantiate(Resources.Load("UI/UnityUIPrefabs/PanelFBLoginPopup"));
         go.name = "PanelFBLoginPopup";
         Debug.Log("wrapper.name " + wrapper.name);
-        go.transform.SetParent(wrapper.transform.Find("Bottom/Buttons"));
+        go.transform.SetParent(bottomButtonsParentObj.transform.Find("Bottom/Buttons"));
         go.transform.localScale = Vector3.one;
         // The fixed offset places the popup under the button row in the buttons panel's local
         // space.

@@ -92,7 +92,7 @@ public static class GameRun
     /// <summary>The first start: the content download, then the Login scene.</summary>
     public const string Download = "frames 10;click Loader/Download;frames 60";
     public const string Buttons = "UIRoot/PanelLoginButtons/Bottom/Buttons/";
-    public const string Popup = "UIRoot/PanelLogin/Bottom/Buttons/PanelFBLoginPopup/Anchor/";
+    public const string Popup = "UIRoot/PanelLoginButtons/Bottom/Buttons/PanelFBLoginPopup/Anchor/";
     /// <summary>A new guest: the content download, Play, the sign-in popup closed, the character made (the first battle starts).</summary>
     public const string NewGuest = Download + ";click " + Buttons + "ButtonPlayLocal;frames 30;click " + Popup + "ButtonClose;frames 30;click UIRoot/CharCreatePanel(Clone)/BottomPanel/btnOkay;frames 60";
     /// <summary>A later start of a guest with a character: Play, the sign-in popup closed, the map, its first-visit tip closed.</summary>
