@@ -62,11 +62,12 @@ public class FrameLoginUIWWW : FrameLoginUI
 
     private void onFBTokenValidated(DBResponse response)
     {
-        // On a failed server validation the button stays disabled, so the player cannot retry from
+        // On a failed server validation the button is enabled again, so the player can retry from
         // here.
         if (!response.Status)
         {
             Debug.Log("Auth Failed: " + response.Message);
+            btnLogin.interactable = true;
             return;
         }
 
@@ -75,7 +76,7 @@ public class FrameLoginUIWWW : FrameLoginUI
 
     private void OnGameDataLoaded(DBResponse response)
     {
-        btnLogin.interactable = true;
+        btnLogin.interactable = response.Status;
         LoadAvatar();
     }
 }
