@@ -195,7 +195,7 @@ public class FrameMap : Frame {
 		// inactive.
 		if (lookingAt == null) lookingAt = currentStory;
 		foreach (var s in stories) {
-			if (s.ID > lookingAt.ID - 2 && s.ID < lookingAt.ID + 2) {
+			if (s.wrapper != null && s.ID > lookingAt.ID - 2 && s.ID < lookingAt.ID + 2) {
 				s.wrapper.SetActive(true);
 			}
 		}
@@ -340,8 +340,8 @@ public class FrameMap : Frame {
 
 	/// <summary>
 	/// Creates a hidden UIPanel wrapper per story, registers its locations and records its vertical
-	/// centre. The loop stops at the first null, negative-ID or empty story, so later stories are
-	/// skipped.
+	/// centre. The loop stops at the first null or negative-ID story, so later stories are
+	/// skipped; stories without positions are passed over and get no wrapper.
 	/// </summary>
 	public void BuildStories(Story story = null) {
 		for (int c = 0; c < stories.Count; c++) {
@@ -349,8 +349,8 @@ public class FrameMap : Frame {
 
 			if (story == null) break;
 			if (story.ID  < 0) break;
-			if (story.positions == null) break;
-			if (story.positions.Count() <= 0) break;
+			if (story.positions == null) continue;
+			if (story.positions.Count() <= 0) continue;
 
 			DebugTimers.registerEvent("SceneMap", "Build Stories-" + story.ID + " - buildstart");
 
@@ -476,8 +476,8 @@ public class FrameMap : Frame {
 				BuildProfiles();
 				break;
 			case MapRefreshType.Reward:
-				// Only shop IDs from 1 to Count - 1 are refreshed.
-				for (var i = 1; i < shops.Count; i++) {
+				// Every registered shop ID is refreshed.
+				foreach (var i in shops.Keys) {
 					if (shops.ContainsKey(i))
 						shops[i].Refresh();
 					else {
