@@ -227,14 +227,16 @@ public class FramePVP : TweenUIFrame
 		battle.resists = new float[4] {0, 0, 0, 0};
 		battle.NPCIndex = -1;
 		battle.requiredLevel = session.pvpOpp.Level;
-		session.currentBattle = battle;
 
 		if(db.GetLives()>0)
 		{
+			session.currentBattle = battle;
             parent.Handle(new Command(Commands.MapClickThrough, this));
 		}
 		else
 		{
+			Main.isPanelPVPOpened=false;
+			session.BattleType=BattleType.NPC;
 			close();
 			ui.LoadFrameEnergy();
 		}
