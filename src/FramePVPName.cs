@@ -43,8 +43,9 @@ public class FramePVPName : UIFrame {
   public override void Init(string name, ICommandHandler parent, GameObject wrapper) {
     base.Init(name, parent, wrapper);
     scene = GameObject.Find("scene");
-    // The map banner is hidden while the frame is open and shown again on save.
-    gameBanner = scene.transform.Find("PanelMapBanner").gameObject;
+    // The map banner is hidden while the frame is open and shown again on save or close.
+    Transform bannerTransform = scene.transform.Find("PanelMapBanner");
+    gameBanner = bannerTransform != null ? bannerTransform.gameObject : null;
     if (gameBanner != null)
     {
       gameBanner.SetActive(false);
@@ -94,6 +95,9 @@ public class FramePVPName : UIFrame {
   }
 
   private void OnCloseClick(GameObject go) {
+    if (gameBanner != null) {
+      gameBanner.SetActive(true);
+    }
     Close();
   }
 

@@ -18,7 +18,8 @@ public class PvpTests
     public void AGuestSignsInForPvpPicksANameAndSeesTheWorldAndFriendsBoardsInsultsAndTitles()
     {
         string rival = LivesMailTests.NewPlayer("1512");
-        GameRun.Play(rival, LivesMailTests.Map + ";" + SaveName, "1512");
+        string closed = GameRun.Play(rival, LivesMailTests.Map + ";click UIRoot/PanelMapMenu/ButtonPVP;frames 30;click " + Name.Replace("Anchor", "Top") + "ButtonClose;frames 30;screen;" + SaveName, "1512");
+        Assert.Contains("\n  PanelMapBanner\n", closed); // shown again when the name frame closes unsaved
         JObject named = GameRun.OnServer("1512");
         string rivalName = PVPNames.GetName((int)named["Name1"], (int)named["Name2"], (int)named["Name3"]);
 
