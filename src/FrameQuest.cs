@@ -360,10 +360,9 @@ public class FrameQuest : FrameNode
         {
             npcData = db.GetNPCData(quest.EndNPCID);
 
-            if (!string.IsNullOrEmpty(quest.EndNPCName))
+            if (npcData != null && !string.IsNullOrEmpty(quest.EndNPCName))
             {
-                // This assigns the name on the returned NPC data without checking it for null
-                // first. The null check comes only afterwards.
+                // This assigns the name on the returned NPC data only when that data exists.
                 npcData.name = quest.EndNPCName;
             }
         }
@@ -371,7 +370,7 @@ public class FrameQuest : FrameNode
         {
             npcData = db.GetNPCData(quest.StartNPCID);
 
-            if (!string.IsNullOrEmpty(quest.StartNPCName))
+            if (npcData != null && !string.IsNullOrEmpty(quest.StartNPCName))
             {
                 npcData.name = quest.StartNPCName;
             }
