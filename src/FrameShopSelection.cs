@@ -154,7 +154,7 @@ public class FrameShopSelection : TweenUIFrame {
 		foreach(Story item in shops) {
 			GameObject goShop = (GameObject)GameObject.Instantiate(itemPrefab);
 			goShop.name = "Shop";
-			goShop.transform.SetParent(grid.transform);
+			goShop.transform.SetParent(grid.transform, false);
 			
 			goShop.transform.Find("Background").gameObject.layer = 9;
 			
