@@ -364,6 +364,15 @@ public class FrameShopUI : FullScreenUIFrame
 	protected override void DeviceBack ()
 	{
 		if(UIManager.GetInstance().CurrentWindow == this && isClosable) {
+			gamePlayMenuButtons.SetActive(true);
+			
+			if(!Main.isGameBoardEnabled) 
+			{
+				gamePlayPVPButtons.SetActive(true);
+			}
+			
+			Main.sceneGO.SetActive(true);
+			
 			close();
 		}
 	}

@@ -27,6 +27,11 @@ public class ShopTests
         Assert.Contains("Label \"Not Enough Gold!\"", poor);
         Assert.Contains("PanelGold", poor);
 
+        string back = GameRun.Play(data, GameRun.ToMap + ";click UIRoot/PanelGameMenu/ButtonShop;frames 30;key Escape;frames 30;screen");
+        Assert.DoesNotContain("PanelShop", back); // the back key closes the shop and shows the menu and the map again
+        Assert.Contains("\n  PanelGameMenu\n", back);
+        Assert.Contains("\nscene\n", back);
+
         int armor = Stored(data).Armor;
         GameRun.EditPlayer(data, r => r["Gold"] = 1000);
         string rich = GameRun.Play(data, open + ";frames 30;screen;click UIRoot/PanelItemPurchase/Anchor/GlowPanel/Quad;frames 30;screen;click UIRoot/PanelPreview/Anchor/ButtonAction;frames 10;screen");
