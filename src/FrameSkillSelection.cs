@@ -136,7 +136,7 @@ public class FrameSkillSelection : TweenUIFrame
 			GameObject tal = (GameObject)GameObject.Instantiate( itemPrefab );
             Debug.Log("go " + tal.name);
             tal.name = "Talent" + i;
-			tal.transform.SetParent( grid.transform );
+			tal.transform.SetParent( grid.transform, false );
             // The background is forced onto layer 9, presumably so the UI camera renders it,
             // regardless of what the prefab sets.
             tal.transform.Find("Background").gameObject.layer = 9;
