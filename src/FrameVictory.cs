@@ -279,7 +279,7 @@ public class FrameVictory : UIFrame
         {
             case AnimState.Gold:
                 // Marking the state complete stops OnTimerUpdate from rewriting the gold label.
-                animState = AnimState.Complete; // Set state to complete
+                CompleteAnimationGoldXP(); // Show final gold and set state to complete
                 lblAction.text = "CONTINUE"; // Set the button label
                 break;
         }
