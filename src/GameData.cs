@@ -439,7 +439,7 @@ public class GameData
 					// Quest-linked items sort first by quest ID, then the rest in original order.
 					// Zero padding keeps string order numeric.
 					string key2 = s.shopItems[i].QuestID > 0?
-						"Quest_"+s.shopItems[i].QuestID.ToString("0000")
+						"Quest_"+s.shopItems[i].QuestID.ToString("0000")+"_"+i.ToString("00000")
 						: "Item_"+i.ToString("00000");
 					Debug.Log("Key "+key2);
 					sorted.Add(key2, s.shopItems[i]);
