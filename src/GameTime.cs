@@ -23,7 +23,9 @@ public class GameTime
 	{
 		get
 		{
-			return DateTime.UtcNow;
+			if (serverTS == default(DateTime))
+				return DateTime.UtcNow;
+			return serverTS.AddSeconds(Time.realtimeSinceStartup - clientTS);
 		}
 	}
 }
