@@ -39,6 +39,7 @@ public class Gem
   {
     this.texBase = (Texture) null;
     this.texSelected = (Texture) null;
+    this.isFrozen = false;
   }
 
   public void Pool()
