@@ -113,10 +113,9 @@ public class MapLocation
 		switch(info.type)
 		{
 			case MapInfoType.Boss:
-				// The quest is assumed non-null for quest and boss nodes here.
-				return quest.GetQuestValue();
 			case MapInfoType.Quest:
-				return quest.GetQuestValue();
+				// A node without a quest has no progress.
+				return quest != null ? quest.GetQuestValue() : 0;
 			case MapInfoType.Shop:
 				int itemCount = 0; 
 				PlayerData player = DataManager.GetInstance().PlayerData;
@@ -265,8 +264,8 @@ public class MapLocation
 			default:
 				type = "Node";
 			
-				// Assumes quest is non-null for non-boss, non-shop nodes.
-				if(quest.isBoss)
+				// A node without a quest stays a plain node.
+				if(quest != null && quest.isBoss)
 				{
 					type = "Boss";
 				}
