@@ -100,7 +100,7 @@ public class MapMover {
 
 	public void setAt(float x, float y) {
 		// Negated so that the given map point ends up at the world origin.
-		wrapper.transform.position = (-1) * new Vector3((x * scaler), (y * scaler), wrapper.transform.position.z);
+		wrapper.transform.position = new Vector3(-(x * scaler), -(y * scaler), wrapper.transform.position.z);
 		Update();
 	}
 
@@ -118,7 +118,7 @@ public class MapMover {
 	}
 
 	public void pointAt(float x, float y) {
-		wrapper.transform.position -= new Vector3(x, y, wrapper.transform.position.z);
+		wrapper.transform.position -= new Vector3(x, y, 0);
 		Update();
 	}
 
