@@ -62,6 +62,11 @@ public class NPC : Entity {
             }
         }
 
+        // No rule is available this turn, so no spell is cast.
+        if (useThisRule == null) {
+            return null;
+        }
+
         // Determine what spell we should be casting from this rule point.
         SpellTemplate spellT = SpellTemplates.Get(useThisRule.spell);
 

@@ -524,12 +524,12 @@ public class Solver
 		left.HPModSeal ();
 		right.HPModSeal ();
 
-		//If the NPC is not dead, attack!
-		if (right.Dead() == false && !right.HasStatus(Statuses.Stunned))
+		//If the NPC is not dead and has a spell to cast, attack!
+		Spell A = null;
+		if (right.Dead() == false && !right.HasStatus(Statuses.Stunned) && (A = right.Act()) != null) //AI determines this spell
 		{
 			SolverResult srNPCAct = new SolverResult();
 			srNPCAct.isAction = true;
-			Spell A = right.Act(); //AI determines this spell
 			srNPCAct.spell = A;
 			srNPCAct.eventType = ResultEventTypes.Damage;
 			srNPCAct.spellType = A.template.spellType;
