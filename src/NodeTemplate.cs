@@ -61,8 +61,8 @@ public class NodeTemplate
 	
 	public int GetActiveNPC ()
 	{
-		// Upper bound is exclusive, so the last NPC ID is never chosen.
-		return npcIDs [Random.Range (0, npcIDs.Length - 1)];
+		// Upper bound is exclusive, so every NPC ID can be chosen.
+		return npcIDs [Random.Range (0, npcIDs.Length)];
 	}
 	
 	/// <summary>
