@@ -551,7 +551,7 @@ public class SceneGame : Scene {
 				case SEventTypes.InteractionLockoutExpired :
 					gameboard.Handle(new Command(Commands.MakeBoardInteractive, this));
 
-					if(!String.IsNullOrEmpty(battleDetails.helper) && this.quest.GetQuestValue() == 0) {
+					if(!String.IsNullOrEmpty(battleDetails.helper) && this.quest != null && this.quest.GetQuestValue() == 0) {
 						FrameHelperBattle.ShowText("Game Tip", battleDetails.helper);
 					}
 					break;
