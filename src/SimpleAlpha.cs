@@ -57,7 +57,7 @@ public class SimpleAlpha : MonoBehaviour
 		switch(rule)
 		{
 			case AnimationRules.Loop:
-				startTime = 					Time.time;
+				startTime = 					Time.realtimeSinceStartup;
 			break;
 			
 			case AnimationRules.Oneshot:
