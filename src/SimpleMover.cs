@@ -54,7 +54,7 @@ public class SimpleMover : MonoBehaviour
 		switch(rule)
 		{
 			case AnimationRules.Loop:
-				startTime = 					Time.time;
+				startTime = 					Time.realtimeSinceStartup;
 			break;
 			
 			case AnimationRules.Oneshot:
