@@ -65,7 +65,7 @@ public class SimpleShake : MonoBehaviour
 		switch(rule)
 		{
 			case AnimationRules.Loop:
-				startTime = 				Time.time;
+				startTime = 				Time.realtimeSinceStartup;
 			break;
 			
 			case AnimationRules.Oneshot:
