@@ -29,13 +29,8 @@ public class SpellFXLightningBoltA : SpellFXBase
 
 		float delay = anim.targetReactionTime;
 		
-		position = new Vector3();
-		
-		// When the caster is on the right, position stays at the origin.
-		if (isCasterOnLeft)
-		{
-			position = new Vector3(targetA.transform.position.x, targetCast.Y, 0.6f);
-		}
+		// The position follows the target on either side.
+		position = new Vector3(targetA.transform.position.x, targetCast.Y, 0.6f);
 		
 		fxGO.transform.position = position;
 
