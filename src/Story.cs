@@ -80,7 +80,7 @@ public class Story{
 	}
 
 	public Quest getQuest(int id){
-		Quest ret = (from p in this.quests where p.ID==id select p).FirstOrDefault();
+		Quest ret = this.quests == null ? null : (from p in this.quests where p.ID==id select p).FirstOrDefault();
 		if(this.boss != null && ret == null && id == boss.ID){ 
 			return boss;
 		}
