@@ -275,7 +275,7 @@ public class TutorialOverlay : MonoBehaviour {
 			TweenPosition tween1 = lblText.gameObject.AddComponent<TweenPosition>();
 			tween1.style = UITweener.Style.Once;
 			tween1.duration = 0.3f;
-			Vector3 pos1 = lblText.transform.position;
+			Vector3 pos1 = lblText.transform.localPosition;
 			Vector3 nextPos = pos1 + new Vector3(0, -400, -2);
 			tween1.from = nextPos;
 			tween1.to = pos1;
@@ -332,7 +332,7 @@ public class TutorialOverlay : MonoBehaviour {
 			tutorialStep = tutorialSteps[tutorialStepID];
 
 			TutorialGems = new List<Gem>();
-			if (tutorialStep.logicalMap != null) {
+			if (tutorialStep.logicalMap != null && gems != null) {
 				for (int i = 0; i < gems.Count; i++) {
 					Gem g = gems[i];
 					if (g != null) {
