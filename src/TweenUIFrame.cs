@@ -93,7 +93,8 @@ public class TweenUIFrame : UIFrame, IUI
                 // its onFinished fires.
                 to2.Play(true);
                 to2.Reset();
-                tweening.Add(to2);
+                if (!tweening.Contains(to2))
+                    tweening.Add(to2);
             }
 
             isTweening = true;
