@@ -90,8 +90,7 @@ using UnityEngine.UI;
 		public bool Enabled
 		{
 			get { return isEnabled; }
-			// Enabling also shows the check mark through showLocked, regardless of Selected. Set
-			// Selected after Enabled to keep the check mark consistent with selection.
+			// Enabling also shows the check mark through showLocked, only when Selected.
 			set {
 				isEnabled = value;
 				BG.color = isEnabled ? defaultColor : disabledColor;
@@ -104,7 +103,7 @@ using UnityEngine.UI;
 			NGUITools.SetActive(BGDisabled.gameObject, !enabled);
 			NGUITools.SetActive(LockIcon.gameObject, !enabled);
 			NGUITools.SetActive(BG.gameObject, enabled);
-			NGUITools.SetActive(CheckMark.gameObject, enabled);
+			NGUITools.SetActive(CheckMark.gameObject, enabled && isSelected);
 		}
 		
 		protected void OnClicked()
