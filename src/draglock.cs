@@ -35,10 +35,11 @@ public class draglock : MonoBehaviour, ICommandHandler
         {
             RaycastHit temp;
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            Physics.Raycast(ray, out temp);
+            if (!Physics.Raycast(ray, out temp))
+                return;
             Debug.Log(hit.point.x);
 
-            // If the current ray hits nothing, temp.point is zero and the camera jumps.
+            // If the current ray hits nothing, the camera stays put this frame.
             Vector3 set = new Vector3(hit.point.x - temp.point.x, hit.point.y - temp.point.y, 0);
             this.camera.transform.Translate(set);
         }
