@@ -99,7 +99,7 @@ public class FrameTalentSelection : TweenUIFrame
 		foreach(TalentTemplate template in talentList) {
 			GameObject gameObject = (GameObject) GameObject.Instantiate(itemPrefab);
 			gameObject.name = "Talent"+template.id;
-			gameObject.transform.SetParent(grid.transform);
+			gameObject.transform.SetParent(grid.transform, false);
 			gameObject.transform.Find("Background").gameObject.layer = 9;
 
 			UIItemTalentSelection uiTalent = gameObject.GetComponent<UIItemTalentSelection>();
