@@ -62,13 +62,14 @@ public class MapData : MonoBehaviour {
         }
         FileStream file;
         byte[] result = null;
-        // The stream and reader are never closed here, so the file handle stays open until the
-        // objects are collected.
+        // The stream and reader are closed after reading.
         file = new FileStream(path, FileMode.Open, FileAccess.Read);
         BinaryReader r = new BinaryReader(file);
         long numBytes = new FileInfo(path).Length;
         // The cast to int limits a single read to files under 2 GB.
         result = r.ReadBytes((int)numBytes);
+        r.Close();
+        file.Close();
         return result;
     }
 }
