@@ -320,9 +320,8 @@ public class FrameCharCreate : TweenUIFrame
         string toReturn = string.Empty;
         if (list.Count >= 1)
         {
-            // The upper bound is exclusive for ints, so the last name in the list is never picked
-            // while two or more remain; with one left, index 0 is picked.
-            int r = Random.Range(0, list.Count - 1);
+            // The upper bound is exclusive for ints, so any name in the list can be picked.
+            int r = Random.Range(0, list.Count);
             toReturn = list[r];
             list.RemoveAt(r);
         }
