@@ -1,53 +1,32 @@
 using System.Collections.Generic;
 
-/**
- * Stores the results of a solve to obtain data for the game over board
- */
-public class HistoryBoard {
-	//slimes
-	public int slimesTotal;
-	public int slimeHPTotal;
-	public int slimesRemoved;
-	public int slimeDamage;
-	//cages
-	public int cagesTotal;
-	public int cageHPTotal;
-	public int cagesRemoved;
-	public int cageDamage;
-	//gems
-	public int gemsClearedTotal;
-	public int gemsClearedWeapon;
-	public int gemsClearedMagic;
-	public int gemsClearedPotion;
-	public int gemsClearedPet;
-	public int perfectsCleared;
-	//stones
-	public int stonesTotal;
-	public int stonesRemoved;
-	//crit
-	public int critGemsTotal;
-	public int critGemsUsed;
-	//talent
-	public int talentUseTotal;
-	public int turnCount;
-	public List<CommandGemSelection> allGemSelections = new List<CommandGemSelection>();
-}
-
 /// <summary>
-/// These are per-battle combat totals, where allResultSeries keeps one entry for each solve.
+/// Buckets the results of one combat step by who acted on whom, so each group can be played back
+/// separately. The two act fields hold at most one main action per side.
 /// </summary>
-public class HistoryCombat {
-	//player
-	public float playerHPFinal;
-	public int talentUseTotal;
-	public float totalPlayerDamageDone;
-	public float totalPlayerHealingDone;
-	public float totalNPCDamageDone;
-	//crit
-	public int critTotal;
-	public float critPowerTotal;
-	//solver result
-	public float damageAverage;
-	public float damageExpected;
-	public List<SolverResultSeries> allResultSeries = new List<SolverResultSeries>();
+public class SolverResultSeries
+{
+	public List<SolverResult> playerHealSelf    = new List<SolverResult>();
+	public List<SolverResult> playerApplyNPC    = new List<SolverResult>();
+	public List<SolverResult> playerApplyPlayer = new List<SolverResult>();
+	public List<SolverResult> effectHarmNPC     = new List<SolverResult>();
+	public List<SolverResult> effectHealPlayer  = new List<SolverResult>();   
+	public List<SolverResult> playerActNPCEchoes = new List<SolverResult>();
+	public List<SolverResult> npcHealSelf       = new List<SolverResult>();	
+	public List<SolverResult> npcApplyPlayer    = new List<SolverResult>();
+	public List<SolverResult> npcApplyNPC       = new List<SolverResult>();
+	public List<SolverResult> effectHarmPlayer  = new List<SolverResult>();
+	public List<SolverResult> effectHealNPC     = new List<SolverResult>();
+	public List<SolverResult> reflectedHarmToPlayer = new List<SolverResult>();
+	public List<SolverResult> reflectedHarmToNPC    = new List<SolverResult>();
+	public List<Effect> playerRemove            = new List<Effect>();
+	public List<Effect> npcRemove               = new List<Effect>();
+	public SolverResult playerActNPC;
+	public SolverResult npcActPlayer;
+	public SolverResult boardDamagePlayer;
+	public bool         isAIModifyingBoard;
+	/// <summary>
+	/// Gem selection command that went with this series, if any.
+	/// </summary>
+	public CommandGemSelection c;
 }
