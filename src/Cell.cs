@@ -72,7 +72,7 @@ public class Cell
   public void Clear()
   {
     GamePieces.ReturnGem(this.gem);
-    this.gem = (Gem) null;
+    this.gem = null;
     this.hasGem = false;
     this.isBreakableStone = false;
     this.isCritical = false;
@@ -83,11 +83,11 @@ public class Cell
     this.isFrozen = false;
     if (this.slime != null)
       this.slime.Destroy();
-    this.slime = (Slime) null;
+    this.slime = null;
     this.isSlimed = false;
     if (this.cage != null)
       this.cage.Destroy();
-    this.cage = (Cage) null;
+    this.cage = null;
     this.isCaged = false;
     this.EmptyClusterNeighbors();
   }
@@ -100,14 +100,14 @@ public class Cell
   {
     if (!this.isSelected)
       this.gem.ShowSelected();
-    if ((Object) this.selectionGO == (Object) null)
+    if (this.selectionGO == null)
     {
       this.selectionGO = Object.Instantiate<GameObject>(Assets.GetInstance().gamePrefabSelectionFX);
       this.selectionGOFX = this.selectionGO.transform.Find("SelectionFXQuad").gameObject;
       this.selectionGOFX.GetComponent<Renderer>().material = Assets.GetInstance().materialSelectionHold;
       this.gameboard.AddChild(this.selectionGO);
       this.selectionScript = this.selectionGO.GetComponent<SpriteAnimator>();
-      this.selectionGO.transform.localPosition = new Vector3((float) this.position.x, (float) this.position.y, this.selectionFXZBase);
+      this.selectionGO.transform.localPosition = new Vector3(this.position.x, this.position.y, this.selectionFXZBase);
       this.selectionGO.transform.localScale = Vector3.one;
     }
     else if (this.selectionGOFX.GetComponent<Renderer>().material != Assets.GetInstance().materialSelectionHold)
@@ -116,7 +116,7 @@ public class Cell
     this.selectionScript.Set(this.selectionGO, this.selectionGOFX, 7, 20f, 0.0f, new Vector2(0.3333333f, 0.3333333f), AnimationRules.Loop);
     if (previousCell != null)
     {
-      if ((Object) this.selectionBeamGO == (Object) null)
+      if (this.selectionBeamGO == null)
       {
         this.selectionBeamGO = Object.Instantiate<GameObject>(Assets.GetInstance().gamePrefabSelectionBeam);
         this.selectionBeamGOFX = this.selectionBeamGO.transform.Find("SelectionBeamQuad").gameObject;
@@ -125,7 +125,7 @@ public class Cell
         this.selectionBeamScript = this.selectionBeamGO.GetComponent<SpriteAnimator>();
         // The beam sits at the cell's corner and is rotated to point back toward previousCell. A
         // previous cell matching none of the checks keeps the prefab's unrotated orientation.
-        this.selectionBeamGO.transform.localPosition = new Vector3((float) ((double) this.position.x + 0.5), (float) ((double) this.position.y + 0.5), this.selectionBeamZBase);
+        this.selectionBeamGO.transform.localPosition = new Vector3(this.position.x + 0.5f, this.position.y + 0.5f, this.selectionBeamZBase);
         this.selectionBeamGO.transform.localScale = Vector3.one;
         if (previousCell.position.y == this.position.y - 1)
           this.selectionBeamGO.transform.localRotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 180f));
@@ -144,7 +144,7 @@ public class Cell
   /// </summary>
   public void SelectionHold()
   {
-    if (!this.isSelected || !((Object) this.selectionScript != (Object) null) || this.selectionScript.isSetToKill)
+    if (!this.isSelected || this.selectionScript == null || this.selectionScript.isSetToKill)
       return;
     this.selectionGOFX.GetComponent<Renderer>().material = Assets.GetInstance().materialSelectionCancel;
     this.selectionScript.Set(this.selectionGO, this.selectionGOFX, 6, 21f, 0.0f, new Vector2(0.3333333f, 0.5f), AnimationRules.Kill);
@@ -155,12 +155,12 @@ public class Cell
     if (!this.isSelected)
       return;
     this.gem.HideSelected();
-    if ((Object) this.selectionScript != (Object) null && !this.selectionScript.isSetToKill)
+    if (this.selectionScript != null && !this.selectionScript.isSetToKill)
     {
       this.selectionGOFX.GetComponent<Renderer>().material = Assets.GetInstance().materialSelectionCancel;
       this.selectionScript.Set(this.selectionGO, this.selectionGOFX, 6, 21f, 0.0f, new Vector2(0.3333333f, 0.5f), AnimationRules.Kill);
     }
-    if ((Object) this.selectionBeamScript != (Object) null && !this.selectionBeamScript.isSetToKill)
+    if (this.selectionBeamScript != null && !this.selectionBeamScript.isSetToKill)
       this.selectionBeamScript.Set(this.selectionBeamGO, this.selectionBeamGOFX, 0, 14f, 0.0f, new Vector2(0.5f, 1f), AnimationRules.Kill);
     this.isSelected = false;
   }
@@ -213,9 +213,9 @@ public class Cell
 
   public void AddCage(int hp)
   {
-    this.cage = new Cage((Frame) this.gameboard);
+    this.cage = new Cage(this.gameboard);
     this.cage.Init(this, hp);
-    this.cage.go.transform.localPosition = new Vector3((float) this.position.x, (float) this.position.y, -0.002f);
+    this.cage.go.transform.localPosition = new Vector3(this.position.x, this.position.y, -0.002f);
     this.cage.go.transform.localScale = Vector3.one;
     this.isCaged = true;
   }
@@ -227,9 +227,9 @@ public class Cell
 
   public void AddSlime(int hp)
   {
-    this.slime = new Slime((Frame) this.gameboard);
+    this.slime = new Slime(this.gameboard);
     this.slime.Init(this, hp);
-    this.slime.go.transform.localPosition = new Vector3((float) this.position.x, (float) this.position.y, -0.001f);
+    this.slime.go.transform.localPosition = new Vector3(this.position.x, this.position.y, -0.001f);
     this.slime.go.transform.localScale = Vector3.one;
     this.isSlimed = true;
   }
@@ -251,7 +251,7 @@ public class Cell
     if (this.cage.hp > 0)
       return CellAttackResults.Hit;
     this.cage.Destroy();
-    this.cage = (Cage) null;
+    this.cage = null;
     this.isCaged = false;
     return CellAttackResults.Kill;
   }
@@ -264,7 +264,7 @@ public class Cell
     if (this.slime.hp > 0)
       return CellAttackResults.Hit;
     this.slime.Destroy();
-    this.slime = (Slime) null;
+    this.slime = null;
     this.isSlimed = false;
     return CellAttackResults.Kill;
   }
@@ -283,13 +283,13 @@ public class Cell
     if (this.isSlimed)
     {
       this.slime.Destroy();
-      this.slime = (Slime) null;
+      this.slime = null;
       this.isSlimed = false;
     }
     if (!this.isCaged)
       return;
     this.cage.Destroy();
-    this.cage = (Cage) null;
+    this.cage = null;
     this.isCaged = false;
   }
 
@@ -310,7 +310,7 @@ public class Cell
   /// </summary>
   public bool MatchesType(Cell cell)
   {
-    return this.gem != null && cell.gem != null && ((int) this.gem.type != 0 && (int) cell.gem.type != 0 && (this.gem.type != GemTypes.Critical && cell.gem.type != GemTypes.Critical) && (this.gem.type != GemTypes.Stone && cell.gem.type != GemTypes.Stone)) && this.gem.type == cell.gem.type;
+    return this.gem != null && cell.gem != null && (this.gem.type != GemTypes.Undefined && cell.gem.type != GemTypes.Undefined && (this.gem.type != GemTypes.Critical && cell.gem.type != GemTypes.Critical) && (this.gem.type != GemTypes.Stone && cell.gem.type != GemTypes.Stone)) && this.gem.type == cell.gem.type;
   }
 
   /// <summary>
@@ -318,7 +318,7 @@ public class Cell
   /// </summary>
   public void EmptyClusterNeighbors()
   {
-    this.cluster = (Cluster) null;
+    this.cluster = null;
     this.neighbors = new Cell[4];
   }
 

@@ -86,7 +86,7 @@ public class Cluster
       while (enumerator.MoveNext())
       {
         Cell current = enumerator.Current;
-        Say.p(" > " + (object) current.position, SayVerbosity.Debugging);
+        Say.p(" > " + current.position, SayVerbosity.Debugging);
       }
     }
     return false;

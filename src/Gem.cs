@@ -30,15 +30,15 @@ public class Gem
   public void Destroy()
   {
     this.Reset();
-    Object.Destroy((Object) this.wrapper);
-    this.quad = (GameObject) null;
-    this.wrapper = (GameObject) null;
+    Object.Destroy(this.wrapper);
+    this.quad = null;
+    this.wrapper = null;
   }
 
   public void Reset()
   {
-    this.texBase = (Texture) null;
-    this.texSelected = (Texture) null;
+    this.texBase = null;
+    this.texSelected = null;
     this.isFrozen = false;
   }
 
@@ -53,7 +53,7 @@ public class Gem
     this.type = type;
     this.subType = subType;
     this.gameBoardType = gameBoardType;
-    if ((Object) this.wrapper == (Object) null)
+    if (this.wrapper == null)
     {
       this.wrapper = Object.Instantiate<GameObject>(this.assets.gamePrefabGem);
       this.quad = this.wrapper.transform.Find("GemQuadGO").gameObject;
@@ -65,10 +65,10 @@ public class Gem
       this.wrapper.SetActive(true);
     // Destroys the previous Init's own material before replacing it, so re-initialising from the
     // pool does not leak materials.
-    if ((Object) this.quad.GetComponent<Renderer>().sharedMaterial != (Object) null)
+    if (this.quad.GetComponent<Renderer>().sharedMaterial != null)
     {
-      Object.Destroy((Object) this.quad.GetComponent<Renderer>().sharedMaterial);
-      this.quad.GetComponent<Renderer>().sharedMaterial = (Material) null;
+      Object.Destroy(this.quad.GetComponent<Renderer>().sharedMaterial);
+      this.quad.GetComponent<Renderer>().sharedMaterial = null;
     }
     if (type == GemTypes.Critical)
     {
@@ -94,7 +94,7 @@ public class Gem
       this.quad.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("BattleGems/Gameboard Gem"));
       this.quad.GetComponent<Renderer>().sharedMaterial.mainTexture = this.texBase;
     }
-    if ((Object) this.dropAnimation == (Object) null)
+    if (this.dropAnimation == null)
       this.dropAnimation = this.quad.AddComponent<AnimShaderOffset>();
     // A new gem starts 7 units above its slot and drops to 0, then holds.
     this.Drop(7f, 0.0f, GemDropBehaviors.Hold);
@@ -102,7 +102,7 @@ public class Gem
 
   public void Freeze()
   {
-    Debug.Log((object) "Gem > Freeze ");
+    Debug.Log("Gem > Freeze ");
     this.quad.GetComponent<Renderer>().sharedMaterial.SetColor("_Color", new Color(0.5f, 0.75f, 1.5f, 1f));
     this.quad.GetComponent<Renderer>().sharedMaterial.SetColor("_Dodge", new Color(0.35f, 0.35f, 0.65f, 0.0f));
     this.isFrozen = true;
@@ -131,14 +131,14 @@ public class Gem
 
   public void ShowSelected()
   {
-    if (!((Object) this.quad != (Object) null))
+    if (this.quad == null)
       return;
     this.quad.GetComponent<Renderer>().sharedMaterial.mainTexture = this.texSelected;
   }
 
   public void HideSelected()
   {
-    if (!((Object) this.quad != (Object) null))
+    if (this.quad == null)
       return;
     this.quad.GetComponent<Renderer>().sharedMaterial.mainTexture = this.texBase;
   }
@@ -175,7 +175,7 @@ public class Gem
   /// </summary>
   public bool MatchesType(Gem gem)
   {
-    if ((int) this.type == 0 || this.type == GemTypes.Critical || this.type == GemTypes.Stone)
+    if (this.type == GemTypes.Undefined || this.type == GemTypes.Critical || this.type == GemTypes.Stone)
       return false;
     return this.type == gem.type;
   }
