@@ -25,7 +25,7 @@ public class Cage
   /// </summary>
   public void Init(Cell cell, int hp)
   {
-    if ((UnityEngine.Object) Cage.m_DoT == (UnityEngine.Object) null)
+    if (Cage.m_DoT == null)
       Cage.m_DoT = Assets.GetInstance().materialDamageRed;
     this.cell = cell;
     this.hp = hp;
@@ -44,11 +44,11 @@ public class Cage
   public void Destroy()
   {
     for (int index = 0; index < this.gos.Count; ++index)
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gos[index]);
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.go);
-    this.go = (GameObject) null;
-    this.cell = (Cell) null;
-    this.frame = (Frame) null;
+      UnityEngine.Object.Destroy(this.gos[index]);
+    UnityEngine.Object.Destroy(this.go);
+    this.go = null;
+    this.cell = null;
+    this.frame = null;
   }
 
   /// <summary>
@@ -60,11 +60,10 @@ public class Cage
     this.hp = this.hp - damage;
     if (this.hp <= 0)
       return;
-    Vector3 vector3 = new Vector3(0.0f, 0.0f, 0.0f);
     SimpleShake component = this.go.transform.Find("cageMeshGO").gameObject.GetComponent<SimpleShake>();
     float strengthX = 0.02f + UnityEngine.Random.value * 0.06f;
     float strengthY = 0.02f + UnityEngine.Random.value * 0.06f;
-    component.Init(vector3, 15f, 15f, strengthX, strengthY, 0.6f, AnimationRules.Oneshot);
+    component.Init(Vector3.zero, 15f, 15f, strengthX, strengthY, 0.6f, AnimationRules.Oneshot);
     this.UpdateHPGO();
   }
 
@@ -75,42 +74,35 @@ public class Cage
   {
     while (this.gos.Count > 0)
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gos[0]);
+      UnityEngine.Object.Destroy(this.gos[0]);
       this.gos.RemoveAt(0);
     }
     this.gos.Clear();
-    Material material = Cage.m_DoT;
-    string str = this.hp.ToString();
-    Vector3 vector3_1 = new Vector3(0.0f, 0.0f, 0.0f);
-    int index1 = 0;
-    char[] charArray = str.ToCharArray();
+    Vector3 anchor = Vector3.zero;
     // Index into a 4x4 digit atlas, where '1' is cell 0.
-    char[] chArray = new char[12]{ '1', '2', '3', '4', '5', '6', '7', '8', '9', '0', '!', '+' };
-    foreach (char ch in charArray)
+    char[] atlasChars = new char[12]{ '1', '2', '3', '4', '5', '6', '7', '8', '9', '0', '!', '+' };
+    foreach (char ch in this.hp.ToString())
     {
-      int index2 = System.Array.IndexOf<char>(chArray, ch);
+      int atlasIndex = System.Array.IndexOf(atlasChars, ch);
       GameObject child = UnityEngine.Object.Instantiate<GameObject>(Assets.GetInstance().gamePrefabDamageChar);
-      child.name = "digit_" + (object) index2;
+      child.name = "digit_" + atlasIndex;
       child.transform.SetParent(this.go.transform);
-      child.GetComponent<Renderer>().material = material;
-      Material material1 = child.GetComponent<Renderer>().material;
+      child.GetComponent<Renderer>().material = Cage.m_DoT;
+      Material material = child.GetComponent<Renderer>().material;
       // Atlas cell offset: '7' is index 6, which gives (0.5, 0.5), the third column of the second
       // row from the top.
-      material1.SetVector("_Offset", new Vector4((float) (index2 % 4) / 4f, 0.75f - Mathf.Floor((float) index2 / 4f) / 4f, 0.0f, 0.0f));
-      material1.SetVector("_Window", new Vector4(0.25f, 0.25f, 0.0f, 0.0f));
-      child.GetComponent<Renderer>().material = material1;
-      // This per-digit spacing is overwritten by the final positioning loop.
-      Vector3 vector3_2 = new Vector3((float) index1 * Cage.spacing - (float) ((str.Length - 1) * ((double) Cage.spacing * 0.5)), 0.0f, -0.0001f * (float) index1);
-      vector3_1 = new Vector3(0.55f, 0.52f, -0.25f);
+      material.SetVector("_Offset", new Vector4((atlasIndex % 4) / 4f, 0.75f - Mathf.Floor(atlasIndex / 4f) / 4f, 0.0f, 0.0f));
+      material.SetVector("_Window", new Vector4(0.25f, 0.25f, 0.0f, 0.0f));
+      child.GetComponent<Renderer>().material = material;
+      anchor = new Vector3(0.55f, 0.52f, -0.25f);
       child.transform.localScale = new Vector3(0.65f, 0.65f, 0.5f);
       this.gos.Add(child);
-      ++index1;
     }
     // Final layout: digits are 0.3 apart starting at 0.55 - (0.5n - 1)/2; two digits land at 0.55
     // and 0.85.
-    float num1 = (float) (0.5 * (double) this.gos.Count - 1.0);
-    float num2 = vector3_1.x - num1 / 2f;
-    for (int index2 = 0; index2 < this.gos.Count; ++index2)
-      this.gos[index2].transform.localPosition = new Vector3(num2 + 0.3f * (float) index2, 0.0f, -0.25f);
+    float shift = 0.5f * this.gos.Count - 1f;
+    float startX = anchor.x - shift / 2f;
+    for (int index = 0; index < this.gos.Count; ++index)
+      this.gos[index].transform.localPosition = new Vector3(startX + Cage.spacing * index, 0.0f, -0.25f);
   }
 }
