@@ -37,78 +37,74 @@ public class LayoutGame : Layout
   /// </summary>
   public void ArrangeFrames()
   {
-    float num1 = (float) Screen.width;
-    float num2 = (float) Screen.height;
-    float num3 = num1 / num2;
-    float num4 = (float) ((double) Camera.main.orthographicSize * 2.0);
-    float num5 = num4 * num3;
+    float screenWidth = Screen.width;
+    float screenHeight = Screen.height;
+    float aspect = screenWidth / screenHeight;
+    float worldHeight = Camera.main.orthographicSize * 2f;
+    float worldWidth = worldHeight * aspect;
     // Cell size is the smaller of 95% of the width and 51% of the height per cell. A 7x8 board in
     // the example above gives min(0.763, 0.6375) = 0.6375.
-    float f = Mathf.Min(0.95f * (num5 / (float) this.cellsX), 0.51f * (num4 / (float) this.cellsY));
-    float num6 = (float) this.cellsX * f * 0.5f;
-    float num7 = (float) this.cellsY * f * 0.5f;
-    Vector2 vector2 = new Vector2(this.gameboardCenter.x * num5, this.gameboardCenter.y * num4);
+    float cellSize = Mathf.Min(0.95f * (worldWidth / this.cellsX), 0.51f * (worldHeight / this.cellsY));
+    float halfBoardWidth = this.cellsX * cellSize * 0.5f;
+    float halfBoardHeight = this.cellsY * cellSize * 0.5f;
+    Vector2 boardCenter = new Vector2(this.gameboardCenter.x * worldWidth, this.gameboardCenter.y * worldHeight);
     // The board's origin is its bottom-left corner, so half the board is subtracted from the
     // centre.
-    Vector3 vec = new Vector3(vector2.x - num6, vector2.y - num7, 0.0f);
-    this.gameBoard.SetLocalPosition(vec);
-    this.gameBoard.SetLocalScale(new Vector3(f, f, f));
-    this.gameboardRelatives.transform.localPosition = vec;
-    this.gameboardRelatives.transform.localScale = new Vector3(f, f, f);
+    Vector3 boardOrigin = new Vector3(boardCenter.x - halfBoardWidth, boardCenter.y - halfBoardHeight, 0.0f);
+    this.gameBoard.SetLocalPosition(boardOrigin);
+    this.gameBoard.SetLocalScale(new Vector3(cellSize, cellSize, cellSize));
+    this.gameboardRelatives.transform.localPosition = boardOrigin;
+    this.gameboardRelatives.transform.localScale = new Vector3(cellSize, cellSize, cellSize);
     // The gem clip bounds match the board top and bottom, so gems are clipped at the board edges.
-    Shader.SetGlobalFloat("_GlobalClipTop", vector2.y + num7);
-    Shader.SetGlobalFloat("_GlobalClipBot", vector2.y - num7);
-    Shader.SetGlobalFloat("_GlobalGemClipTop", vector2.y + num7);
-    Shader.SetGlobalFloat("_GlobalGemClipBot", vector2.y - num7);
-    float num8 = 650f;
+    Shader.SetGlobalFloat("_GlobalClipTop", boardCenter.y + halfBoardHeight);
+    Shader.SetGlobalFloat("_GlobalClipBot", boardCenter.y - halfBoardHeight);
+    Shader.SetGlobalFloat("_GlobalGemClipTop", boardCenter.y + halfBoardHeight);
+    Shader.SetGlobalFloat("_GlobalGemClipBot", boardCenter.y - halfBoardHeight);
+    float avatarSpacing = 650f;
     // Battle art is authored against a 1400-unit-wide reference; a 5.625 width gives a scale of
     // about 0.004.
-    float num9 = num5 / 1400f;
-    float num10 = num8 * num9 / 2f;
-    float num11 = 0.19f * num4;
-    float num12 = 500f * num9;
-    float num13 = num11 + -32f * num9;
-    this.battle.left.myAvatar.transform.localPosition = new Vector3(-num10, num11, -0.1f);
-    this.battle.left.myAvatar.transform.localScale = new Vector3(num9, num9, num9);
-    if ((bool) ((UnityEngine.Object) this.battle.left.petAvatar))
+    float scaleAvatar = worldWidth / 1400f;
+    float avatarX = avatarSpacing * scaleAvatar / 2f;
+    float avatarY = 0.19f * worldHeight;
+    float petX = 500f * scaleAvatar;
+    float petY = avatarY + -32f * scaleAvatar;
+    this.battle.left.myAvatar.transform.localPosition = new Vector3(-avatarX, avatarY, -0.1f);
+    this.battle.left.myAvatar.transform.localScale = new Vector3(scaleAvatar, scaleAvatar, scaleAvatar);
+    if (this.battle.left.petAvatar)
     {
-      this.battle.left.petAvatar.transform.localPosition = new Vector3(-num12, num13, -0.11f);
-      this.battle.left.petAvatar.transform.localScale = new Vector3(2f * num9, 2f * num9, 2f * num9);
+      this.battle.left.petAvatar.transform.localPosition = new Vector3(-petX, petY, -0.11f);
+      this.battle.left.petAvatar.transform.localScale = new Vector3(2f * scaleAvatar, 2f * scaleAvatar, 2f * scaleAvatar);
     }
-    this.battle.right.myAvatar.transform.localPosition = new Vector3(num10, num11, -0.12f);
+    this.battle.right.myAvatar.transform.localPosition = new Vector3(avatarX, avatarY, -0.12f);
     // Rotate is relative, so each call turns this avatar another 180 degrees.
     this.battle.right.myAvatar.transform.Rotate(0.0f, 180f, 0.0f);
-    this.battle.right.myAvatar.transform.localScale = new Vector3(num9, num9, num9);
-    if ((bool) ((UnityEngine.Object) this.battle.right.petAvatar))
+    this.battle.right.myAvatar.transform.localScale = new Vector3(scaleAvatar, scaleAvatar, scaleAvatar);
+    if (this.battle.right.petAvatar)
     {
-      this.battle.right.petAvatar.transform.localPosition = new Vector3(num12, num13, -0.11f);
+      this.battle.right.petAvatar.transform.localPosition = new Vector3(petX, petY, -0.11f);
       this.battle.right.petAvatar.transform.Rotate(0.0f, 180f, 0.0f);
-      this.battle.right.petAvatar.transform.localScale = new Vector3(2f * num9, 2f * num9, 2f * num9);
+      this.battle.right.petAvatar.transform.localScale = new Vector3(2f * scaleAvatar, 2f * scaleAvatar, 2f * scaleAvatar);
     }
-    float num14 = 0.1f;
-    float num15 = 0.1f;
-    float num16 = num14 * num5;
-    float num17 = num15 * num5;
+    float marginShare = 0.1f;
+    float gapShare = 0.1f;
+    float margin = marginShare * worldWidth;
+    float gap = gapShare * worldWidth;
     // Each bar is 35% of the screen width: half the width, minus a 10% margin, minus half of a 10%
     // centre gap.
-    float num18 = (float) ((double) num5 / 2.0) - num16 - num17 / 2f;
-    float num19 = 0.035f * num4;
-    float num20 = (float) (-((double) num5 / 2.0)) + num16;
-    float num21 = (float) ((double) num5 / 2.0) - num16 - num18;
+    float barWidth = worldWidth / 2f - margin - gap / 2f;
+    float barHeight = 0.035f * worldHeight;
+    float barLeftX = -(worldWidth / 2f) + margin;
+    float barRightX = worldWidth / 2f - margin - barWidth;
     // The bar sits midway between the board top and the avatar height, shifted down by half its
     // own height.
-    float num22 = (float) ((double) num11 - ((double) num11 - ((double) vector2.y + (double) num7)) / 2.0) - num19 / 2f;
-    Vector4 vector4_1 = new Vector4(num20, num22, num18, num19);
-    Vector4 vector4_2 = new Vector4(num21, num22, num18, num19);
-    this.battle.barLeft.SetPosition(vector4_1.x, vector4_1.y, vector4_1.z, vector4_1.w);
-    this.battle.barRight.SetPosition(vector4_2.x, vector4_2.y, vector4_2.z, vector4_2.w);
-    Vector3 localPosition = this.battle.barRightLabel.transform.localPosition;
-    localPosition = new Vector3(num21 + num18, num22 + num19, -0.5f);
-    this.battle.barRightLabel.transform.localPosition = localPosition;
+    float barY = (float) ((double) avatarY - ((double) avatarY - ((double) boardCenter.y + (double) halfBoardHeight)) / 2.0) - barHeight / 2f;
+    this.battle.barLeft.SetPosition(barLeftX, barY, barWidth, barHeight);
+    this.battle.barRight.SetPosition(barRightX, barY, barWidth, barHeight);
+    this.battle.barRightLabel.transform.localPosition = new Vector3(barRightX + barWidth, barY + barHeight, -0.5f);
     Text component = this.battle.barRightLabel.transform.Find("Label").GetComponent<Text>();
-    Say.p("Aspect ratio  : " + (object) num3, SayVerbosity.Debugging);
-    Say.p("Screen.width  : " + (object) num1, SayVerbosity.Debugging);
-    Say.p("Screen.height : " + (object) num2, SayVerbosity.Debugging);
-    Say.p("scaleAvatar   : " + (object) num9, SayVerbosity.Debugging);
+    Say.p("Aspect ratio  : " + aspect, SayVerbosity.Debugging);
+    Say.p("Screen.width  : " + screenWidth, SayVerbosity.Debugging);
+    Say.p("Screen.height : " + screenHeight, SayVerbosity.Debugging);
+    Say.p("scaleAvatar   : " + scaleAvatar, SayVerbosity.Debugging);
   }
 }
