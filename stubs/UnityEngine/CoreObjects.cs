@@ -59,7 +59,7 @@ namespace UnityEngine
 
     public partial class GameObject : Object
     {
-        /// <summary>A blank stand-in for something the repo doesn't hold (see DESIGN.md, placeholders).</summary>
+        /// <summary>A blank placeholder for something the repo doesn't hold (missing art or prefab content).</summary>
         public bool isPlaceholder;
         internal int placeholderDepth;
         internal bool inScene, keep, activeFlag = true;
