@@ -750,7 +750,7 @@ public abstract class DataManager
     protected virtual void OnDBRequestAuthFBComplete(DBRequest request)
     {
         Debug.Log("Deserialize DBREsponseAuthFB:" + request.www.text);
-        DBResponseAuthFB response = (DBResponseAuthFB)JsonConvert.DeserializeObject<DBResponseAuthFB>(request.www.text);
+        DBResponseAuthFB response = JsonConvert.DeserializeObject<DBResponseAuthFB>(request.www.text);
         Debug.Log("Success?");
         if (response.Status)
         {
@@ -783,7 +783,7 @@ public abstract class DataManager
         }
         else {
             Debug.Log("TRY TO DESERIALIZE FRIENDS ---> "+res);
-			DBResponseFriendsCharacters response = (DBResponseFriendsCharacters)JsonConvert.DeserializeObject<DBResponseFriendsCharacters>(res);
+			DBResponseFriendsCharacters response = JsonConvert.DeserializeObject<DBResponseFriendsCharacters>(res);
         
 			if (response.Status) {
 				foreach (PlayerData fb in response.Friends) {
@@ -804,7 +804,7 @@ public abstract class DataManager
 
     private void OnDBRequestCreatePlayerComplete(DBRequest request)
     {
-        DBResponse response = (DBResponse)JsonConvert.DeserializeObject<DBResponse>(request.www.text);
+        DBResponse response = JsonConvert.DeserializeObject<DBResponse>(request.www.text);
         if (response.Status)
         {
             playerData.ID = user.ID;
