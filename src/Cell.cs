@@ -328,7 +328,7 @@ public class Cell
   /// </summary>
   public void AddNeighbor(Cell neighbor)
   {
-    if (System.Array.IndexOf<Cell>(this.neighbors, neighbor) > -1)
+    if (System.Array.IndexOf(this.neighbors, neighbor) > -1)
       return;
     Vector2i position1 = this.position;
     Vector2i position2 = neighbor.position;
