@@ -696,8 +696,8 @@ public class DataManagerMobile : DataManager
 		request.Data.StatPotion = playerData.StatPotion = Mathf.Max (playerData.StatPotion, pData.StatPotion);
 		request.Data.StatHP = playerData.StatHP = Mathf.Max (playerData.StatHP, pData.StatHP);
 		
-		// Lives are reset to 15 on every sync that reaches this point, whatever either side held.
-		playerData.Lives = 15;
+		// Lives are reset to the maximum on every sync that reaches this point, whatever either side held.
+		playerData.Lives = DataManager.MAX_LIVES;
 
 		playerData.PVPEnabled = pData.PVPEnabled;
 		playerData.Name1 = pData.Name1;
