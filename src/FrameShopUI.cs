@@ -348,7 +348,21 @@ public class FrameShopUI : FullScreenUIFrame
 	private void onCloseClick(GameObject go) 
 	{
 		AudioMan.GetInstance().play ("btn-click");
-
+		closeToGame();
+	}
+	
+	protected override void DeviceBack ()
+	{
+		if(UIManager.GetInstance().CurrentWindow == this && isClosable) {
+			closeToGame();
+		}
+	}
+	
+	/// <summary>
+	/// Shows the game menu, the map buttons (when off the board) and the scene again, then closes.
+	/// </summary>
+	private void closeToGame()
+	{
 		gamePlayMenuButtons.SetActive(true);
 		
 		if(!Main.isGameBoardEnabled) 
@@ -359,22 +373,6 @@ public class FrameShopUI : FullScreenUIFrame
 		Main.sceneGO.SetActive(true);
 		
 		close ();
-	}
-	
-	protected override void DeviceBack ()
-	{
-		if(UIManager.GetInstance().CurrentWindow == this && isClosable) {
-			gamePlayMenuButtons.SetActive(true);
-			
-			if(!Main.isGameBoardEnabled) 
-			{
-				gamePlayPVPButtons.SetActive(true);
-			}
-			
-			Main.sceneGO.SetActive(true);
-			
-			close();
-		}
 	}
 	
 	/// <summary>
