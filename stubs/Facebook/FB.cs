@@ -237,10 +237,11 @@ namespace Facebook.Unity
         internal static void RunPending()
         {
             Action[] now;
+            float time = Time.realtimeSinceStartup;
             lock (pending)
             {
-                now = pending.Where(p => p.Key <= Time.realtimeSinceStartup).Select(p => p.Value).ToArray();
-                pending.RemoveAll(p => p.Key <= Time.realtimeSinceStartup);
+                now = pending.Where(p => p.Key <= time).Select(p => p.Value).ToArray();
+                pending.RemoveAll(p => p.Key <= time);
             }
             foreach (Action a in now)
             {
