@@ -251,7 +251,7 @@ public class FrameVictory : UIFrame
     {
         lblGold.text = gold.ToString(); // Show final gold value
         animState = AnimState.Complete; // Set animation state to complete
-        ui.frameGameMenu.SetGoldDisplay(curGold + gold); // Update gold display
+        if (ui.frameGameMenu != null) ui.frameGameMenu.SetGoldDisplay(curGold + gold); // Update gold display; the menu is gone once the battle ends
         timer.Stop(); // Stop the timer
     }
 

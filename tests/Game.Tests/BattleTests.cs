@@ -119,6 +119,7 @@ public class BattleTests
         Assert.Contains("LabelXP \"1/1\"", s[2]);
         int gold = Label(s[2], "LabelGold");
         Assert.InRange(gold, 16, 24); // the level's 20 gold times 0.8 to 1.2
+        Assert.Contains("ButtonReplay\n        Label \"CONTINUE\"", s[2]); // the count ended without a throw
         Assert.Equal(24, (int)Stored(data)["Lives"]);
     }
 
