@@ -308,7 +308,6 @@ public class CSManager : MonoBehaviour
 	{
 		if(cs.Banters != null && cs.Banters.Count > 0) { AddBanter(banterIndex); banterIndex ++; return; }
 		CS.Continue();
-		CS.Pause();
 	}
 	
 	private void AddBanter(int index)

@@ -13,9 +13,10 @@ public class CharacterCustomization : MonoBehaviour {
 	/// 用作读取纹理图在Android和iOS端的方法
 	/// </summary>
 	public void ApplyMapTextureToMaterial(){
-		// Same load as MapData, but from a JPG; a missing file gives LoadImage null bytes.
+		// Same load as MapData, but from a JPG; a missing file leaves the material's texture.
 		string filePath =  Application.persistentDataPath + "/CharacterCustomization" + "/Background" + ".jpg";
 		var Bytes = ReadAllBytes(filePath);
+		if (Bytes == null) return;
 		Texture2D Tex2D;
 		Tex2D = new Texture2D(1,1,TextureFormat.RGB24,false);
 		Tex2D.LoadImage(Bytes);

@@ -1310,6 +1310,7 @@ public abstract class DataManager
             request.UserID = user.ID;
             request.Token = user.Token;
             request.Talents = playerData.Talents;
+            request.callback = callback;
             AddRequest(request);
         }
     }
@@ -1345,6 +1346,7 @@ public abstract class DataManager
             request.UserID = user.ID;
             request.Token = user.Token;
             request.TalentsActive = playerData.TalentsActive;
+            request.callback = callback;
             AddRequest(request);
         }
     }

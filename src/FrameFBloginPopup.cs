@@ -34,11 +34,9 @@ public class FrameFBloginPopup : UIFrame
 
 	void onConnectClick(GameObject go)
 	{
-		// The popup closes as soon as login starts; OnLoginComplete may then run on a frame that
-		// is already destroyed and call Close again.
+		// The popup stays open until OnLoginComplete closes it.
 		btnConnect.interactable = false;
 		fb.CallFBLogin();
-		Close();
 	}
 
 	void OnLoginComplete()

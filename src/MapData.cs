@@ -37,9 +37,10 @@ public class MapData : MonoBehaviour {
     public void ApplyMapTextureToMaterial()
     {
         // Reads a fixed file under persistentDataPath; if it is missing, ReadAllBytes logs an
-        // error and returns null, which then reaches LoadImage.
+        // error and returns null, and the material keeps its texture.
         string filePath = Application.persistentDataPath + "/MapTexture" + "/PNG" + ".png";
         var Bytes = ReadAllBytes(filePath);
+        if (Bytes == null) return;
         Texture2D Tex2D;
         // The 1x1 size is only a placeholder, because LoadImage resizes the texture to the decoded
         // image; RGB24 means no alpha channel.

@@ -1206,9 +1206,9 @@ public class Solver
 		float toI = Mathf.Round(range / 2f); //multiplier of 3*level growth ideal
 		int levelsPerStory = 16;
 		float gainQ = (toQ / levelsPerStory * 1f);
-		// Draw count grows with level. At level 8 in story 1 with gainQ 2: (0.8 + 8*16*0.4)*2 =
-		// 104 draws.
-		int divT = Mathf.RoundToInt((0.8f + ((float)level / (float)storyID) * 16f * 0.4f) * gainQ); //gentle increase towards back end
+		// Draw count grows with level. At level 8 in story 1 with gainQ 2: (0.8 + 8/16*0.4)*2 =
+		// 2 draws.
+		int divT = Mathf.RoundToInt((0.8f + ((float)level / (float)storyID) / 16f * 0.4f) * gainQ); //gentle increase towards back end
 		
 		StatReward r = new StatReward();
 		for (int i = 0; i < divT; i++)

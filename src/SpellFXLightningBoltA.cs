@@ -54,7 +54,7 @@ public class SpellFXLightningBoltA : SpellFXBase
 	
 	void Fire() 
 	{
-		bolt = (GameObject)Instantiate(loadCachable("SceneGame/Prefabs/SpellFX/Effects/lightningbolt"));
+		bolt = loadCachable("SceneGame/Prefabs/SpellFX/Effects/lightningbolt");
 		
 		bolt.transform.position = fxGO.transform.position;
 		

@@ -49,7 +49,7 @@ public class SpellFXMagicMissileA : SpellFXBase
 	
 	void Fire() 
 	{
-		GameObject bolt = (GameObject)Instantiate(loadCachable("SceneGame/Prefabs/SpellFX/Effects/pet_missle"));
+		GameObject bolt = loadCachable("SceneGame/Prefabs/SpellFX/Effects/pet_missle");
 		
 		bolt.transform.position = fxGO.transform.position;
 		
